@@ -1,0 +1,58 @@
+using UnityEngine;
+
+namespace Hundred.Elbenia {
+    public class DistanceValue : Hundred.Elbenia.Value {
+        [SerializeField]
+        private Transform target;
+
+        [SerializeField]
+        private float minimum;
+
+        [SerializeField]
+        private float maximum = 10;
+
+        [SerializeField]
+        private bool clamped;
+
+        [SerializeField]
+        private bool inverted;
+
+        private Transform cached;
+
+        private void Awake() {
+            cached = transform;
+        }
+
+        /// <summary>
+        /// Maps the planar distance from minimum to maximum onto 0..1; with minimum 2 and maximum
+        /// 10, a distance of 6 gives 0.5.
+        /// </summary>
+        public override float GetValue() {
+            float val = Vector2.Distance( target.position, cached.position );
+            val = ( val - minimum ) / ( maximum - minimum);
+            if ( inverted ) {
+                val = 1 - val;
+            }
+            if ( clamped ) {
+                return Mathf.Clamp( val, 0f, 1f );
+            } else {
+                return val;
+            }
+        }
+
+        /// <summary>
+        /// Moves the target away along the current line by the span times the value plus the
+        /// minimum, so it is added to the present distance.
+        /// </summary>
+        public override void SetValue(float value) {
+            // If both positions match, the direction is zero and the target stays put.
+            Vector2 direction = (target.position - cached.position).normalized;
+            target.position = ( target.position + (Vector3)direction * ( maximum - minimum ) * value + (Vector3)direction * minimum );
+        }
+
+        private void OnDrawGizmos() {
+            Gizmos.color = Color.green;
+            Gizmos.DrawWireSphere( transform.position, maximum );
+        }
+    }
+}

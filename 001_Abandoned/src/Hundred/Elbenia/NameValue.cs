@@ -1,0 +1,30 @@
+using UnityEngine;
+
+namespace Hundred.Elbenia {
+    public class NameValue : Value {
+        [SerializeField]
+        private string path;
+
+        private Value value;
+
+        /// <summary>
+        /// Nothing assigns the target here, so reads give 0 and writes are ignored.
+        /// </summary>
+        public override float GetValue() {
+            if ( value == null ) {
+                return 0;
+            }
+            return value.Get();
+        }
+
+        public override void SetValue(float value) {
+            if ( this.value != null ) {
+                this.value.SetValue( value );
+            }
+        }
+
+        private void Start() {
+            
+        }
+    }
+}
