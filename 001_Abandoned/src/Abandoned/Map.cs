@@ -2,7 +2,6 @@ using Abandoned.Audio;
 using Abandoned.Controllers;
 using Abandoned.Structs;
 using FenleZo;
-using FenleZo.Abandoned.DOTween;
 using FenleZo.Abandoned.Model.Managers;
 using UnityEngine;
 using Zenject;

@@ -1,13 +1,11 @@
 using System;
 using Abandoned.Cola;
 using Abandoned.Controllers;
-using Abandoned.Environment.Controllers;
 using Abandoned.Puzzles.Messages;
 using Abandoned.Ui;
 using Hundred;
 using UnityEngine;
 using Zenject;
-using FenleZo.Abandoned.Model.Dirthbit;
 
 namespace Abandoned
 {

@@ -44,6 +44,16 @@ namespace Elbenia.Components
         {
             return !In(value);
         }
+
+        public bool In(double value)
+        {
+            return In((float)value);
+        }
+
+        public bool Out(double value)
+        {
+            return !In((float)value);
+        }
     }
 
 }

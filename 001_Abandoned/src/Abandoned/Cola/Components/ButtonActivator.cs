@@ -1,5 +1,6 @@
 using Abandoned.Cola;
-using AbandonedSignal;
+using Elbenia.Components;
+using RegisterInteractable = Abandoned.AbandonedSignal.RegisterInteractable;
 using UnityEngine;
 using Zenject;
 

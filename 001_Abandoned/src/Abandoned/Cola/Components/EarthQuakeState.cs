@@ -1,6 +1,7 @@
 using UnityEngine;
 using DG.Tweening;
 using System;
+using Elbenia.Components;
 
 namespace Abandoned.Cola.Components {
   public class EarthQuakeState : AbstractValue {

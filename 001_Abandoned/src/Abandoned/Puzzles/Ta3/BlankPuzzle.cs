@@ -1,5 +1,6 @@
 using System;
 using Abandoned.Cola;
+using Elbenia.Components;
 using UnityEngine;
 
 namespace Abandoned.Puzzles.Ta3

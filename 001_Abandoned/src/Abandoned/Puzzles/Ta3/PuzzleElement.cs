@@ -16,7 +16,7 @@ namespace Abandoned.Puzzles.Ta3
         [SerializeField]
         private Group _group;
         
-        private DragAndDrop _dnd;
+        private Cola.DragAndDrop _dnd;
         private Collider2D _collider;
         
         public PuzzleElement Other;
@@ -52,7 +52,7 @@ namespace Abandoned.Puzzles.Ta3
         /// Called from Listen as well, so a listener can be attached before Awake has run.
         /// </summary>
         private void Initialize() {
-            _dnd = GetComponent<DragAndDrop>();
+            _dnd = GetComponent<Cola.DragAndDrop>();
             _collider = GetComponent<Collider2D>();
             _sprite = GetComponent<SpriteRenderer>();
         }

@@ -109,7 +109,7 @@ namespace FenleZo.Abandoned.Controllers
             dialogueScreen.SetActive(true);
             // The listener is removed again in CloseDialogue so clicks do not add up across
             // openings.
-            dialogueScreen.GetComponent<Button>().onClick.AddListener(NextPhrase);
+            dialogueScreen.GetComponent<UnityEngine.UI.Button>().onClick.AddListener(NextPhrase);
             if (dialogueStart)
             {
                 dialogueStart.ForcePlay();
@@ -123,7 +123,7 @@ namespace FenleZo.Abandoned.Controllers
             condition.Value = 0;
             isOpened = false;
             dialogueScreen.SetActive(false);
-            dialogueScreen.GetComponent<Button>().onClick.RemoveListener(NextPhrase);
+            dialogueScreen.GetComponent<UnityEngine.UI.Button>().onClick.RemoveListener(NextPhrase);
             if(dialogueEnd){
                 dialogueEnd.ForcePlay();
             }

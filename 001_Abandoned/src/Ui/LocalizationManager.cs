@@ -1,0 +1,9 @@
+namespace Ui
+{
+    /// <summary>
+    /// The scene's localization service, bound by SceneInstaller.
+    /// </summary>
+    public class LocalizationManager
+    {
+    }
+}
