@@ -78,6 +78,12 @@ namespace Spine.Unity
             {
                 return;
             }
+            // Its renderer draws with the atlas materials.
+            var renderer = GetComponent<MeshRenderer>();
+            if (renderer != null && skeletonDataAsset.atlasAssets.Length > 0)
+            {
+                renderer.sharedMaterial = skeletonDataAsset.atlasAssets[0].materials[0];
+            }
             if (!string.IsNullOrEmpty(_animationName))
             {
                 state.SetAnimation(0, _animationName, loop);
@@ -87,15 +93,5 @@ namespace Spine.Unity
         private void Awake() => Initialize(false);
 
         private void Update() => state.Update(Time.deltaTime * timeScale);
-
-        /// <summary>Its renderer draws with the atlas materials.</summary>
-        private void LateUpdate()
-        {
-            var renderer = GetComponent<MeshRenderer>();
-            if (renderer != null && skeletonDataAsset != null && skeletonDataAsset.atlasAssets.Length > 0)
-            {
-                renderer.materials = skeletonDataAsset.atlasAssets[0].materials;
-            }
-        }
     }
 }

@@ -457,7 +457,10 @@ namespace UnityEngine
 
         private static object CopyObject(object value, Dictionary<object, object> map, bool engineType)
         {
-            object copy = Activator.CreateInstance(value.GetType(), true);
+            Type type = value.GetType();
+            object copy = type.GetConstructor(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic, null, Type.EmptyTypes, null) != null
+                ? Activator.CreateInstance(type, true)
+                : System.Runtime.Serialization.FormatterServices.GetUninitializedObject(type);
             map[value] = copy;
             CopyFields(value, copy, map, engineType);
             return copy;

@@ -125,8 +125,9 @@ namespace Abandoned.Items
         /// </summary>
         public void Set(Vector2 position)
         {
+            Vector2 screen = Camera.main.WorldToScreenPoint(position);
             itemView.root.DOKill();
-            itemView.root.position = Camera.main.WorldToScreenPoint(position);
+            itemView.root.position = screen;
             _placed = true;
         }
 
@@ -137,7 +138,7 @@ namespace Abandoned.Items
         {
             _dragging = true;
             itemView.root.DOKill();
-            itemView.icon.raycastTarget = false;
+            CatchPointer(false);
             _inputController.Drag(this);
         }
 
@@ -152,7 +153,15 @@ namespace Abandoned.Items
         public void OnEndDragging()
         {
             _dragging = false;
-            itemView.icon.raycastTarget = true;
+            CatchPointer(true);
+        }
+
+        private void CatchPointer(bool value)
+        {
+            foreach (var graphic in itemView.root.GetComponentsInChildren<Graphic>(true))
+            {
+                graphic.raycastTarget = value;
+            }
         }
     }
 }
