@@ -6,8 +6,11 @@ public static class AndroidRuntimePermissions
 {
     public enum Permission { Denied = 0, Granted = 1, ShouldAsk = 2 }
 
-    /// <summary>What the device answers to every check and request.</summary>
+    /// <summary>What the device answers to a check (and to a request unless Choice is set).</summary>
     public static Permission Answer = Permission.ShouldAsk;
+
+    /// <summary>What the user picks when a request asks; it then becomes the answer. Unset, a request answers as a check does.</summary>
+    public static Permission? Choice;
 
     /// <summary>The permissions requested so far, in order.</summary>
     public static readonly List<string> Requested = new List<string>();
@@ -16,6 +19,7 @@ public static class AndroidRuntimePermissions
     internal static void Hook() => Host.OnReset(() =>
     {
         Answer = Permission.ShouldAsk;
+        Choice = null;
         Requested.Clear();
     });
 
@@ -24,6 +28,7 @@ public static class AndroidRuntimePermissions
     public static Permission RequestPermission(string permission)
     {
         Requested.Add(permission);
+        Answer = Choice ?? Answer;
         return Answer;
     }
 }

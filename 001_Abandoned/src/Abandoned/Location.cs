@@ -168,6 +168,7 @@ namespace Abandoned
 
         public void Layer(int layer)
         {
+            Canvas.sortingLayerID = layer;
         }
 
         /// <summary>

@@ -22,6 +22,7 @@ namespace UnityEngine
             }
         }
 
+        /// <summary>False while the collider is disabled or its object inactive: the engine's physics then holds no shape for it.</summary>
         public abstract bool OverlapPoint(Vector2 point);
 
         /// <summary>Distance along the ray to where it enters this collider (0 from inside), or -1 if it misses.</summary>
@@ -58,7 +59,7 @@ namespace UnityEngine
         public override bool OverlapPoint(Vector2 point)
         {
             Vector2 local = (Vector2)transform.InverseTransformPoint(new Vector3(point.x, point.y, transform.position.z)) - offset;
-            return Math.Abs(local.x) <= size.x / 2 && Math.Abs(local.y) <= size.y / 2;
+            return isActiveAndEnabled && Math.Abs(local.x) <= size.x / 2 && Math.Abs(local.y) <= size.y / 2;
         }
     }
 
@@ -71,7 +72,7 @@ namespace UnityEngine
 
         public override Bounds bounds => new Bounds(new Vector3(Center.x, Center.y, transform.position.z), new Vector3(WorldRadius * 2, WorldRadius * 2, 0));
 
-        public override bool OverlapPoint(Vector2 point) => (point - Center).sqrMagnitude <= WorldRadius * WorldRadius;
+        public override bool OverlapPoint(Vector2 point) => isActiveAndEnabled && (point - Center).sqrMagnitude <= WorldRadius * WorldRadius;
 
         internal override float Cast(Vector2 origin, Vector2 direction)
         {
@@ -103,7 +104,7 @@ namespace UnityEngine
                     inside = !inside;
                 }
             }
-            return inside;
+            return inside && isActiveAndEnabled;
         }
     }
 

@@ -132,11 +132,13 @@ namespace Abandoned.Items
         }
 
         /// <summary>
-        /// The item follows the pointer and lets the pointer through to the cells below it.
+        /// The item follows the pointer and lets the pointer through to the cells below it; its cell
+        /// shows the selection that the drag starts with.
         /// </summary>
         public void OnStartDragging()
         {
             _dragging = true;
+            Refresh();
             itemView.root.DOKill();
             CatchPointer(false);
             _inputController.Drag(this);

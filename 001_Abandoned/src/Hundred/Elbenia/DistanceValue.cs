@@ -41,13 +41,12 @@ namespace Hundred.Elbenia {
         }
 
         /// <summary>
-        /// Moves the target away along the current line by the span times the value plus the
-        /// minimum, so it is added to the present distance.
+        /// Places the target along the current line at the distance that GetValue maps to value.
         /// </summary>
         public override void SetValue(float value) {
             // If both positions match, the direction is zero and the target stays put.
-            Vector2 direction = (target.position - cached.position).normalized;
-            target.position = ( target.position + (Vector3)direction * ( maximum - minimum ) * value + (Vector3)direction * minimum );
+            Vector2 direction = ( (Vector2)target.position - (Vector2)cached.position ).normalized;
+            target.position += (Vector3)direction * ( minimum + ( maximum - minimum ) * ( inverted ? 1 - value : value ) - Vector2.Distance( target.position, cached.position ) );
         }
 
         private void OnDrawGizmos() {

@@ -8,7 +8,7 @@ namespace Hundred.Elbenia {
         private Value value;
 
         /// <summary>
-        /// Nothing assigns the target here, so reads give 0 and writes are ignored.
+        /// Reads give 0 and writes are ignored while no Value was found at path.
         /// </summary>
         public override float GetValue() {
             if ( value == null ) {
@@ -24,7 +24,7 @@ namespace Hundred.Elbenia {
         }
 
         private void Start() {
-            
+            value = GameObject.Find( path )?.GetComponent<Value>();
         }
     }
 }

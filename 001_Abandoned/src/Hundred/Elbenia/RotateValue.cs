@@ -20,10 +20,10 @@ namespace Hundred.Elbenia {
         }
 
         /// <summary>
-        /// The minimum is not added back on writes, so this is not the exact inverse of GetValue.
+        /// The exact inverse of GetValue: the angle is the minimum plus the value times the span.
         /// </summary>
         public override void SetValue(float value) {
-            input.SetValue( value * ( maximum - minimum ) );
+            input.SetValue( minimum + value * ( maximum - minimum ) );
         }
     }
 }

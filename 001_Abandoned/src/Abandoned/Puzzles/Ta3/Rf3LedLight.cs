@@ -1,9 +1,10 @@
 using Abandoned.Cola;
 using UnityEngine;
+using Utils;
 
 namespace Abandoned.Puzzles.Ta3 {
     /// <summary>
-    /// Holds two gradients and the renderer; Good and Bad do nothing at present.
+    /// Holds two gradients and the renderer; Good and Bad play them on it over a second.
     /// </summary>
     public class Rf3LedLight : MonoBehaviour {
         [SerializeField]
@@ -19,9 +20,11 @@ namespace Abandoned.Puzzles.Ta3 {
         }
 
         public void Good() {
+            _renderer.DoGradient(_good, 1f);
         }
 
         public void Bad() {
+            _renderer.DoGradient(_wrong, 1f);
         }
     }
 }

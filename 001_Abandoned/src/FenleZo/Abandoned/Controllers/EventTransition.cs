@@ -47,12 +47,11 @@ namespace FenleZo.Abandoned.Controllers
                 interactNext = false;
                 transition.InteractInstant();
             }
-            // With a delay of 0 or less, this countdown never starts, so value and the transition
-            // never fire.
-            if (isInteracted && currentDelay > 0)
+            // A delay of 0 fires on the next frame; a negative one never starts the countdown.
+            if (isInteracted && currentDelay >= 0)
             {
                 currentDelay -= Time.deltaTime;
-                if (currentDelay <= 0)
+                if (currentDelay < 0)
                 {
                     value = 1;
                     interactNext = true;

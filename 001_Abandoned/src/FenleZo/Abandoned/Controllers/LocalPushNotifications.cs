@@ -1,3 +1,5 @@
+using System;
+using Notifications;
 using SmartLocalization;
 
 namespace FenleZo.Abandoned.Controllers
@@ -31,18 +33,32 @@ namespace FenleZo.Abandoned.Controllers
 
         private void FixedUpdate()
         {
+            currentInterval += UnityEngine.Time.fixedDeltaTime;
+            if (currentInterval >= rescheduleInterval)
+            {
+                currentInterval = 0;
+                ScheduleNotifications();
+            }
         }
 
         private void ScheduleNotifications()
         {
+            if (ta1Finished.value)
+            {
+                return;
+            }
+            ScheduleNotification(LanguageManager.Instance.GetTextValue(key24), 24);
+            ScheduleNotification(LanguageManager.Instance.GetTextValue(key72), 72);
         }
 
         private void ScheduleNotification(string message, int interval)
         {
+            LocalNotifications.Schedule(interval, string.Empty, message, TimeSpan.FromHours(interval));
         }
 
         private void CancelNotifications()
         {
+            LocalNotifications.CancelAll();
         }
 
         /// <summary>

@@ -46,8 +46,8 @@ namespace FenleZo.Abandoned.Model.Managers
         public int sceneIndex;
 
         /// <summary>
-        /// Suffix for sub-scene file names. 0 gives "" and 3 gives "_3". DeleteProgress only clears
-        /// suffixes "_1" to "_19", so index 0 and indexes of 20 or more are never deleted.
+        /// Suffix for sub-scene file names. 0 gives "" and 3 gives "_3". DeleteProgress clears
+        /// indexes 0 to 19, so indexes of 20 or more are never deleted.
         /// </summary>
         public string SceneIndex => sceneIndex == 0 ? string.Empty : "_" + sceneIndex;
 
@@ -458,11 +458,11 @@ namespace FenleZo.Abandoned.Model.Managers
                 storageMessages.RemoveContent();
             }
             
-            // Sweeps the sub-scene suffixes "_1" to "_19". A sub-scene numbered 20 or more would
-            // keep its files.
-            for (int i = 1; i < 20; i++)
+            // Sweeps the sub-scene suffixes "" (index 0) and "_1" to "_19". A sub-scene numbered
+            // 20 or more would keep its files.
+            for (int i = 0; i < 20; i++)
             {
-                string sceneIndex = "_" + i.ToString();
+                string sceneIndex = i == 0 ? string.Empty : "_" + i.ToString();
 
                 var storageSaveValues = new StorageFileText("saves", scenePrefix + id.ToString() + sceneIndex + ".savevalues.txt");
                 var storageVariomators = new StorageFileText("saves", scenePrefix + id.ToString() + sceneIndex + ".variomators.txt");
