@@ -25,13 +25,7 @@ namespace Tests
 
         private ChapterScene _scene;
 
-        /// <summary>No script threw while the player played.</summary>
-        public override void Dispose()
-        {
-            Exception[] thrown = Host.Exceptions.ToArray();
-            base.Dispose();
-            Assert.Empty(thrown);
-        }
+        protected override bool ScriptsMustNotThrow => true;
 
         private InventoryDataBase Db => _scene.Context.Container.Resolve<InventoryDataBase>();
         private IInventory Inventory => _scene.Context.Container.Resolve<IInventory>();

@@ -80,24 +80,6 @@ public abstract class RoomTest : SceneTest
 
     protected static Sprite[] Sprites(int count) => Enumerable.Range(0, count).Select(i => Sprite.Create(new Texture2D(8, 8), new Rect(0, 0, 8, 8), Vector2.zero)).ToArray();
 
-    protected void Down(Vector3 world)
-    {
-        Input.SetMouse(Scene.Camera.WorldToScreenPoint(world));
-        Input.SetButton(0, true);
-        Host.Frame();
-    }
-
-    /// <summary>Clicks each point in turn: a frame pressed, a frame released.</summary>
-    protected void Press(params Vector3[] worlds)
-    {
-        foreach (Vector3 world in worlds)
-        {
-            Down(world);
-            Input.SetButton(0, false);
-            Host.Frame();
-        }
-    }
-
     protected void Press(params Component[] targets) => Press(targets.Select(t => t.transform.position).ToArray());
 
     protected static void Near(Vector3 expected, Vector3 actual) => Assert.True((expected - actual).magnitude < 1e-3f, $"{expected} != {actual}");

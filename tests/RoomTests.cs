@@ -18,15 +18,6 @@ namespace Tests
     {
         private static readonly Vector3 HallRight = new Vector3(7.5f, 0), StudyLeft = new Vector3(8.5f, 0);
 
-        internal static void Press(Vector3 world)
-        {
-            Input.SetMouse(ChapterScene.Current.Camera.WorldToScreenPoint(world));
-            Input.SetButton(0, true);
-            Host.Frame();
-            Input.SetButton(0, false);
-            Host.Frame();
-        }
-
         internal static Transitions Edges(Location room) => room.transform.Find("Transitions").GetComponent<Transitions>();
 
         internal static Transition Door(Transition door, string destination) => ChapterScene.Set(door, "destination", destination);
@@ -43,7 +34,7 @@ namespace Tests
             return marker;
         }
 
-        public override void Dispose() { var e = Host.Exceptions.ToArray(); base.Dispose(); Assert.Empty(e); }
+        protected override bool ScriptsMustNotThrow => true;
 
         private Vector3 CameraAt => ChapterScene.Current.Camera.transform.position;
 

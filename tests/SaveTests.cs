@@ -25,12 +25,7 @@ namespace Tests
         private StateActivator _activator;
         private CollectableNotesController _notes;
 
-        public override void Dispose()
-        {
-            var errors = Host.Exceptions.ToArray();
-            base.Dispose();
-            Assert.Empty(errors);
-        }
+        protected override bool ScriptsMustNotThrow => true;
 
         private string Read(string name) => File.ReadAllText(SaveFile(name));
 

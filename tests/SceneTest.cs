@@ -23,12 +23,20 @@ namespace Tests
             Application.persistentDataPath = DataPath;
         }
 
-        public virtual void Dispose()
+        /// <summary>When set, a test fails if any script threw while the player played.</summary>
+        protected virtual bool ScriptsMustNotThrow => false;
+
+        public void Dispose()
         {
+            Exception[] thrown = Host.Exceptions.ToArray();
             Host.Reset();
             if (Directory.Exists(DataPath))
             {
                 Directory.Delete(DataPath, true);
+            }
+            if (ScriptsMustNotThrow)
+            {
+                Assert.Empty(thrown);
             }
         }
 
@@ -45,5 +53,24 @@ namespace Tests
 
         /// <summary>Clicks a world point and lets a second pass.</summary>
         protected static void Click(Vector3 world) => Program.Click(ChapterScene.Current.Camera, world);
+
+        /// <summary>Presses the mouse over a world point for a frame.</summary>
+        protected static void Down(Vector3 world)
+        {
+            Input.SetMouse(ChapterScene.Current.Camera.WorldToScreenPoint(world));
+            Input.SetButton(0, true);
+            Host.Frame();
+        }
+
+        /// <summary>Clicks each world point in turn: a frame pressed, a frame released.</summary>
+        protected static void Press(params Vector3[] worlds)
+        {
+            foreach (Vector3 world in worlds)
+            {
+                Down(world);
+                Input.SetButton(0, false);
+                Host.Frame();
+            }
+        }
     }
 }
