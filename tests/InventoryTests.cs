@@ -267,6 +267,19 @@ namespace Tests
         }
 
         [Fact]
+        public void ATapOnAButtonOverTheRoomsEdgeDoesNotClickTheRoom()
+        {
+            Open();
+            Tap(Poach);
+            Assert.True(Panel("Poach").gameObject.activeSelf);
+            Assert.Equal("Hall", _scene.Map.LocationName);
+
+            ToStudy();
+            Click(_scene.Item.transform.position);
+            Assert.Equal(1, Inventory.Count(Lamp));
+        }
+
+        [Fact]
         public void WhileInputIsBlockedTheToggleOnlySoundsAndThePoachButtonStillWorks()
         {
             Open();

@@ -84,21 +84,23 @@ namespace Tests
         }
 
         /// <summary>
-        /// A click on no transition changes nothing. The code's own behaviour: an edge without a
-        /// neighbour leaves the manager busy, so later moves are dropped.
+        /// A click that leads nowhere (no transition, an edge without a neighbour, a None kind, a room
+        /// not on this map) changes nothing, and later moves still work.
         /// </summary>
         [Theory]
-        [InlineData(0f, "Study")]
-        [InlineData(-7.5f, "Hall")]
-        public void AClickWithoutAMoveChangesNothing(float x, string afterRightEdge)
+        [InlineData(0f, null)]
+        [InlineData(-7.5f, null)]
+        [InlineData(0f, TransitionType.None)]
+        [InlineData(0f, TransitionType.Teleportation)]
+        public void AClickWithoutAMoveChangesNothing(float x, TransitionType? kind)
         {
-            var scene = Load();
+            var scene = Load(s => { if (kind != null) Door(Edges(s.Rooms[0]).AddRectangular("Door", kind.Value, 0, 0, 2, 2), "Cellar"); });
             Click(new Vector3(x, 0));
             Assert.Equal("Hall", scene.Map.LocationName);
             Assert.Equal(new Vector3(0, 0, -5), CameraAt);
 
             Click(HallRight);
-            Assert.Equal(afterRightEdge, scene.Map.LocationName);
+            Assert.Equal("Study", scene.Map.LocationName);
         }
 
         [Theory]

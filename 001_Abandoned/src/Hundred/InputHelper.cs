@@ -1,3 +1,4 @@
+using Abandoned.Ui;
 using UnityEngine;
 using Zenject;
 
@@ -8,17 +9,19 @@ namespace Hundred {
     /// </summary>
     public class InputHelper {
         private readonly Camera camera;
+        private readonly GameCollisionLayer layer;
 
         [Inject]
         public InputHelper(Camera camera) {
             this.camera = camera;
+            layer = Object.FindObjectOfType<GameCollisionLayer>();
         }
 
         /// <summary>
-        /// True on the frame the primary button went down.
+        /// True on the frame the primary button went down where no other UI lies above the pointer.
         /// </summary>
         public bool Click() {
-            return Input.GetMouseButtonDown( 0 );
+            return Input.GetMouseButtonDown( 0 ) && layer.IsOver();
         }
 
         public Vector2 CursorPosition() {

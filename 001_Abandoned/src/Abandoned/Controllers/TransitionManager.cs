@@ -160,8 +160,25 @@ namespace Abandoned.Controllers
                 return;
             }
             
-            // Fired, and the busy flag set, even for None, which then returns without ever
-            // clearing it.
+            // Send warning about missing transitionKind
+            if (transition == TransitionType.None)
+            {
+                Debug.Log("Set properly transition kind.");
+                return;
+            }
+
+            bool named = transition == TransitionType.Teleportation || transition == TransitionType.Back;
+            Location location = named || transition == TransitionType.Instant
+                ? Engine.Map.GetLocation(destination)
+                : Engine.Map.GetLocation(from, transition);
+
+            // With nowhere to go on this map nothing fires and the manager stays free; a named jump
+            // with a scene id still leads to another scene.
+            if (location == null && !(named && from.sceneId > 0))
+            {
+                return;
+            }
+
             _onLocationSwapBegin.Fire();
             
             _isTranslating = true;
@@ -174,21 +191,13 @@ namespace Abandoned.Controllers
                 }
             }
             
-            Location location = null;
-            
             switch (transition)
             {
-                // Send warning about missing transitionKind
-                case TransitionType.None:
-                    Debug.Log("Set properly transition kind.");
-                    return;
                 case TransitionType.Instant:
-                    location = Engine.Map.GetLocation(destination);
                     Instant(location);
                     return;
                 case TransitionType.Teleportation:
                 case TransitionType.Back:
-                    location = Engine.Map.GetLocation(destination);
                     if (location != null)
                     {
                         isTeleportation = true;
@@ -210,7 +219,6 @@ namespace Abandoned.Controllers
                     }
                     return;
                 default:
-                    location = Engine.Map.GetLocation(from, transition);
                     if (location != null)
                     {
                         // The target room is drawn on the front layer so it covers the current
