@@ -185,7 +185,9 @@ namespace Tests
 
             UiKit.Tap(Question1);
             Assert.False(_c.questionsGroup.activeSelf);
-            Host.Run(1.6f);
+            Host.Run(0.2f);
+            UiKit.Tap(UiKit.Centre);
+            Host.Run(1.4f);
             Assert.Equal(new[] { "HELLO", "QWIN", "AWIN" }, Lines);
             Assert.Equal(1, _c.puzzlePlayerWinRound.Value);
 

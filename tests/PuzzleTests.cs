@@ -136,7 +136,7 @@ public class PuzzleTests : RoomTest
     }
 
     [Theory]
-    [InlineData(1, 2, 3, 5)]
+    [InlineData(9, 9, 9, 4)]
     [InlineData(1, 2)]
     public void Ta3WrongOrShortCodeFlashesWrongThenClears(params int[] code)
     {
@@ -150,9 +150,12 @@ public class PuzzleTests : RoomTest
         Host.Run(1);
         Assert.All(_digits, d => Assert.True(d.sprite == null && d.color.a == 0));
         Assert.Equal((1, 0), (Played("wrong"), puzzle.Value));
-        Keys(7);
+        Keys(1, 2, 3);
+        Assert.Same(_numbers[1], _digits[0].sprite);
 
-        Assert.Same(_numbers[7], _digits[0].sprite);
+        Keys(10);
+        Host.Run(0.5f);
+        Assert.Equal((2, 0), (Played("wrong"), puzzle.Value));
     }
 
     [Fact]

@@ -36,10 +36,9 @@ namespace Tests
         [Theory]
         [InlineData(typeof(TouchArea), true, "P1000,500|D20,0|D10,10|R1000,500")]
         [InlineData(typeof(UITouchArea), true, "P1000,500|D20,0|D10,10|R1000,500")]
-        [InlineData(typeof(TouchArea), false, "P40,-40|D40,-40|D45,-40|D60,-40|D70,-30|R1000,500")]
+        [InlineData(typeof(TouchArea), false, "P40,-40|D60,-40|D70,-30|R1000,500")]
         public void MovingPastTheDragDistanceDragsInsteadOfClicking(Type type, bool sendDelta, string expected)
         {
-            // With local points the press point is kept in screen pixels, so the press already counts as a drag.
             Area(type, sendDelta);
             Press(1000, 500);
             MoveTo(1005, 500);
@@ -56,9 +55,11 @@ namespace Tests
         [InlineData(typeof(UITouchArea), "Touch", 1060f, "P0.93,0|R0.93,0|C0.93,0")]
         [InlineData(typeof(TouchArea), "Panel", 1060f, "R0,0")]
         [InlineData(typeof(UITouchArea), "Touch", 1900f, "R0,0")]
-        public void PressAndReleaseClickOnTheAreaOrOnItsRegionSeenThroughTheTouchLayer(Type type, string layer, float x, string expected)
+        [InlineData(typeof(TouchArea), null, 1000f, "P40,0|R1000,540|C1000,540", false)]
+        [InlineData(typeof(UITouchArea), null, 1000f, "P40,0|R1000,540|C1000,540", false)]
+        public void PressAndReleaseClickOnTheAreaOrOnItsRegionSeenThroughTheTouchLayer(Type type, string layer, float x, string expected, bool sendDelta = true)
         {
-            Area(type, region: layer);
+            Area(type, sendDelta, layer);
             Press(x, 540);
             Release();
             Assert.Equal(expected.Split('|'), log);

@@ -141,7 +141,7 @@ namespace Ui
             if (Input.GetMouseButtonDown(0) && hitRaycast)
             {
 
-                previous = Input.mousePosition;
+                previous = sendDelta ? Input.mousePosition : (Vector3)touchPosition;
                 drag = false;
                 distance = 0f;
 

@@ -209,6 +209,7 @@ namespace Abandoned.Puzzles
             ClearDigit(1, true);
             ClearDigit(2, true);
             ClearDigit(3, true);
+            _passwordCurrent = new[] { -1, -1, -1, -1 };
             _current = 0;
             _input = true;
         }

@@ -50,7 +50,7 @@ namespace Abandoned.Puzzles.Ta3
 
         private bool isDialogueActive;
         private int phraseId;
-        private bool phraseAddingActive;
+        private int pendingPhrases;
         private ContentSizeFitter phrasesContainerFitter;
 
         private Abandoned.Ta3.LilitDialog.Question lastQuestion;
@@ -212,7 +212,7 @@ namespace Abandoned.Puzzles.Ta3
             // Scrolls the phrase list to the bottom so the newest line is in view.
             phrasesScrollBar.value = 0;
             
-            if (phraseAddingActive || IsQuestionsActive || !isDialogueActive)
+            if (pendingPhrases > 0 || IsQuestionsActive || !isDialogueActive)
             {
                 return;
             }
@@ -275,7 +275,7 @@ namespace Abandoned.Puzzles.Ta3
 
         IEnumerator AddPhraseDelay(bool ownerLilit, string text, float delay, bool checkResult = false)
         {
-            phraseAddingActive = true;
+            pendingPhrases++;
             yield return new WaitForSeconds(delay);
             AddPhrase(ownerLilit, text);
             
@@ -285,7 +285,7 @@ namespace Abandoned.Puzzles.Ta3
             phrasesContainerFitter.verticalFit = ContentSizeFitter.FitMode.MinSize;
             phrasesContainerFitter.verticalFit = ContentSizeFitter.FitMode.PreferredSize;
             
-            phraseAddingActive = false;
+            pendingPhrases--;
 
             // Scoring happens only after the phrase that closes the question is shown.
             if (checkResult)
