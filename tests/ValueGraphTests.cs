@@ -15,8 +15,6 @@ namespace Tests
     /// <summary>Components on plain objects, their fields set before they wake; the pointer.</summary>
     public abstract class GraphTest : SceneTest
     {
-        public class Lever : Elbenia.Components.Interactable { }
-
         protected static T Make<T>(params (string, object)[] fields) where T : Component => Make<T>(new GameObject(typeof(T).Name), fields);
 
         protected static T Make<T>(GameObject go, params (string, object)[] fields) where T : Component
@@ -317,27 +315,27 @@ namespace Tests
         }
 
         [Fact]
-        public void GridValueSnapsItsInputAfterTheInteractionEnds()
+        public void GridValueTracksItsInputWhileTheButtonIsHeldAndSnapsItAfterRelease()
         {
+            Load();
             VariableValue input = Var(0.3f);
-            var lever = Make<Lever>();
-            var press = Make<InteractableValue>(("input", lever));
-            Make<GridValue>(("input", input), ("button", lever), ("buttonActiveState", true));
-            press.SetValue(1f);
-            Host.Frame();
+            var button = Make<Elbenia.Components.PointerInteractable>(Ui("Button", 300, 300, 100, 100));
+            var held = Make<InteractableValue>(("input", button));
+            Make<GridValue>(("input", input), ("button", button), ("buttonActiveState", true));
+            Press(300, 300);
             input.SetValue(0.46f);
             Host.Frame();
             Near(0.46f, input.GetValue());
-            Assert.Equal(1f, press.GetValue());
+            Assert.Equal(1f, held.GetValue());
 
-            press.SetValue(0.5f);
-            Assert.Equal(0f, press.GetValue());
+            Release();
+            Assert.Equal(0f, held.GetValue());
             Host.Frames(2, 0.125f);
-            Near(0.48f, input.GetValue());
+            Near(0.48f, input.GetValue(), 0.002f);
             Host.Frame(0.25f);
             Near(0.5f, input.GetValue());
-            Host.Frame();
-            Near(0.5f, input.GetValue());
+            held.SetValue(1f);
+            Assert.Equal(1f, held.GetValue());
         }
 
         [Theory]
