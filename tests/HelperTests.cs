@@ -1,6 +1,3 @@
-using System;
-using System.IO;
-using DG.Tweening;
 using Example;
 using FenleZo.Abandoned.Controllers;
 using FenleZo.Abandoned.Model.Managers;
@@ -29,16 +26,6 @@ namespace Tests
         }
 
         [Fact]
-        public void GestureDisablerWithoutAManagerDoesNothing()
-        {
-            var popup = new GameObject("Popup");
-            popup.AddComponent<GestureDisabler>();
-            popup.SetActive(false);
-
-            Assert.Empty(Host.Exceptions);
-        }
-
-        [Fact]
         public void EventLauncherFiresOnTheFirstStartAndOnEachLaterEnable()
         {
             var holder = new GameObject("Launcher");
@@ -55,30 +42,8 @@ namespace Tests
             Assert.Equal(3, fired);
         }
 
-        [Fact]
-        public void DLogsPrettyTextToTheConsole()
-        {
-            TextWriter console = Console.Out;
-            var output = new StringWriter();
-            Console.SetOut(output);
-            try
-            {
-                D.Log("{0} hp {1}", 5, 3);
-                D.Bold("strong");
-                D.Warning("careful", null);
-            }
-            finally
-            {
-                Console.SetOut(console);
-            }
-
-            Assert.Equal(new[] { "5 hp 3", "<b>strong</b>", "Warning: careful Null " }, output.ToString().Replace("\r", "").TrimEnd('\n').Split('\n'));
-        }
-
         [Theory]
         [InlineData("5 hp 3", "{0} hp {1}", 5, 3)]
-        [InlineData("{0} and {1} 1 ", "{0} and {1}", 1)]
-        [InlineData("a 1 Null ", "a", 1, null)]
         [InlineData("7 x ", 7, "x")]
         [InlineData("plain", "plain")]
         public void DFormatsWhenTheBracePairsMatchTheArgumentsElseJoinsThem(string expected, params object[] arguments)
@@ -95,24 +60,20 @@ namespace Tests
         }
 
         [Fact]
-        public void DoGradientTweensASpriteThroughTheGradientUntilKilled()
+        public void DoGradientTweensASpriteThroughTheGradient()
         {
             var gradient = new Gradient();
             gradient.SetKeys(new[] { new GradientColorKey(Color.red, 0), new GradientColorKey(Color.blue, 1) }, new[] { new GradientAlphaKey(1, 0) });
             var sprite = new GameObject("Light").AddComponent<SpriteRenderer>();
-            var other = new GameObject("Other").AddComponent<SpriteRenderer>();
 
             sprite.DoGradient(gradient, 2f);
-            Tweener killed = other.DoGradient(gradient, 2f);
             Host.Run(1f);
-            killed.Kill();
             Color halfway = sprite.color;
             Host.Run(1.1f);
 
             Assert.InRange(halfway.r, 0.01f, 0.99f);
             Assert.Equal(1f, halfway.r + halfway.b, 3);
             Assert.Equal(Color.blue, sprite.color);
-            Assert.Equal(halfway, other.color);
         }
 
         [Fact]

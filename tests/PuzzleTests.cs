@@ -199,7 +199,7 @@ public class PuzzleTests : RoomTest
         Sh5Key puzzle = null;
         Button key = null;
         LoadRoom(room => With(puzzle = Puzzle<Sh5Key>(room, "_soundInsert", Sound(room, "insert")), "_key", key = Btn(Body(puzzle), "Key", Vector3.one, ButtonType.Push)));
-        key.GetComponent<SpriteRenderer>().color = Color.gray;
+        key.GetComponent<SpriteRenderer>().color = new Color(0.5f, 0.5f, 0.5f);
         Open(puzzle);
 
         Press(key);

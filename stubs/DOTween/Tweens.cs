@@ -22,8 +22,6 @@ namespace DG.Tweening
 
         internal bool Alive => !done && !killed && !nested;
 
-        public void Kill() => killed = true;
-
         /// <summary>Moves to <paramref name="time"/> (delay included); true once finished or its target is gone.</summary>
         internal bool Goto(float time)
         {

@@ -35,12 +35,6 @@ namespace Notifications
             Scheduled.Add(new ScheduledNotification { Id = id, Title = title, Text = text, Delay = delay });
         }
 
-        public static void Cancel(int id)
-        {
-            Scheduled.RemoveAll(n => n.Id == id);
-            Cancelled.Add(id);
-        }
-
         public static void CancelAll()
         {
             foreach (var notification in Scheduled)

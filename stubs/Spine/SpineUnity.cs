@@ -27,12 +27,11 @@ namespace Spine.Unity
             name != null && _animations.TryGetValue(name, out var animation) ? animation : null;
     }
 
-    /// <summary>Plays its data asset's animations; Update moves the state on by Time.deltaTime × timeScale.</summary>
+    /// <summary>Plays its data asset's animations; Update moves the state on by Time.deltaTime.</summary>
     public class SkeletonAnimation : MonoBehaviour
     {
         public SkeletonDataAsset skeletonDataAsset;
         public bool loop = true;
-        public float timeScale = 1;
         [SerializeField] private string _animationName;
         [NonSerialized] private AnimationState _state;
         [NonSerialized] private Skeleton _skeleton;
@@ -92,6 +91,6 @@ namespace Spine.Unity
 
         private void Awake() => Initialize(false);
 
-        private void Update() => state.Update(Time.deltaTime * timeScale);
+        private void Update() => state.Update(Time.deltaTime);
     }
 }

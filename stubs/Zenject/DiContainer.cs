@@ -1,6 +1,5 @@
 // Stand-in for Zenject: the dependency-injection container, its fluent bindings and [Inject].
 using System;
-using System.Collections;
 using System.Collections.Generic;
 using System.Linq;
 using System.Reflection;
@@ -10,7 +9,7 @@ using Object = UnityEngine.Object;
 
 namespace Zenject
 {
-    [AttributeUsage(AttributeTargets.Constructor | AttributeTargets.Method | AttributeTargets.Field | AttributeTargets.Property)]
+    [AttributeUsage(AttributeTargets.Constructor | AttributeTargets.Method | AttributeTargets.Field)]
     public class InjectAttribute : Attribute { }
 
     public class ZenjectException : Exception
@@ -98,8 +97,6 @@ namespace Zenject
 
         public Binder<T> Bind<T>() => new Binder<T>(Add(typeof(T), new[] { typeof(T) }));
 
-        public Binder<object> Bind(params Type[] types) => new Binder<object>(Add(types.Length == 1 ? types[0] : null, types));
-
         public Binder<T> BindAllInterfacesAndSelf<T>() => new Binder<T>(Add(typeof(T), typeof(T).GetInterfaces().Concat(new[] { typeof(T) })));
 
         public Binder<T> BindInstance<T>(T instance) => Bind<T>().FromInstance(instance);
@@ -126,12 +123,6 @@ namespace Zenject
 
         public object Resolve(Type type, InjectContext context)
         {
-            if (type.IsGenericType && type.GetGenericTypeDefinition() == typeof(List<>))
-            {
-                var list = (IList)Activator.CreateInstance(type);
-                foreach (object o in ResolveAll(type.GetGenericArguments()[0])) list.Add(o);
-                return list;
-            }
             string who = context?.ObjectType != null ? " while injecting " + context.ObjectType : "";
             if (!_bindings.TryGetValue(type, out List<Binding> bindings) || bindings.Count == 0)
                 throw new ZenjectException("Unable to resolve " + type + who);
@@ -149,7 +140,6 @@ namespace Zenject
 
         private object Get(Binding b, InjectContext context)
         {
-            if (b.Concrete == null) throw new ZenjectException("Binding of several types needs a To<T>()");
             var key = (b.Concrete, b.Source == Source.New ? null : b.Arg);
             if (b.Scope == Scope.Single && _singles.TryGetValue(key, out object single)) return single;
             if (b.Scope == Scope.Cached && b.HasCached) return b.Cached;
@@ -210,7 +200,7 @@ namespace Zenject
         private object[] Args(MethodBase method, Type owner) =>
             method.GetParameters().Select(p => Resolve(p.ParameterType, new InjectContext { Container = this, MemberType = p.ParameterType, ObjectType = owner })).ToArray();
 
-        /// <summary>Fills the [Inject] fields and properties (base classes too), then calls the [Inject] methods; once per object.</summary>
+        /// <summary>Fills the [Inject] fields (base classes too), then calls the [Inject] methods; once per object.</summary>
         public void Inject(object obj)
         {
             if (obj == null || _injected.TryGetValue(obj, out _)) return;
@@ -223,8 +213,6 @@ namespace Zenject
             {
                 foreach (FieldInfo f in t.GetFields(flags).Where(f => f.IsDefined(typeof(InjectAttribute), true)))
                     f.SetValue(obj, Resolve(f.FieldType, new InjectContext { Container = this, MemberType = f.FieldType, ObjectType = type }));
-                foreach (PropertyInfo p in t.GetProperties(flags).Where(p => p.IsDefined(typeof(InjectAttribute), true)))
-                    p.SetValue(obj, Resolve(p.PropertyType, new InjectContext { Container = this, MemberType = p.PropertyType, ObjectType = type }));
             }
             foreach (Type t in chain)
             {

@@ -1,5 +1,5 @@
 // Stand-in for the engine's player loop: the host (the example or a test) drives frames; this runs the
-// scripts' messages, coroutines, timers, deferred destroys and scene loads in the engine's order.
+// scripts' messages, coroutines, deferred destroys and scene loads in the engine's order.
 using System;
 using System.Collections;
 using System.Collections.Generic;
@@ -19,7 +19,6 @@ namespace UnityEngine
     {
         private static readonly List<GameObject> Objects = new List<GameObject>();
         private static readonly List<Coroutine> Routines = new List<Coroutine>();
-        private static readonly List<Timer> Timers = new List<Timer>();
         private static readonly List<Object> PendingDestroy = new List<Object>();
         private static readonly List<Action> PendingLoads = new List<Action>();
         private static readonly List<(int order, Action action)> Pre = new List<(int, Action)>(), Post = new List<(int, Action)>();
@@ -68,7 +67,6 @@ namespace UnityEngine
                 Call("FixedUpdate");
                 Call("Update");
                 foreach (var hook in Post.ToList()) Guard(hook.action);
-                RunTimers();
                 Resume(false);
                 Call("LateUpdate");
                 Resume(true);
@@ -97,7 +95,6 @@ namespace UnityEngine
             }
             Objects.Clear();
             Routines.Clear();
-            Timers.Clear();
             PendingDestroy.Clear();
             PendingLoads.Clear();
             Exceptions.Clear();
@@ -279,7 +276,7 @@ namespace UnityEngine
                 else
                 {
                     Sleep(c);
-                    if (c is MonoBehaviour b) StopCoroutine(b, null);
+                    if (c is MonoBehaviour b) StopCoroutines(b);
                 }
             }
         }
@@ -308,11 +305,10 @@ namespace UnityEngine
             foreach (Component c in order) Wake(c);
         }
 
-        internal static void Destroy(Object obj, float delay)
+        internal static void Destroy(Object obj)
         {
             if (ReferenceEquals(obj, null)) return;
-            if (delay > 0) Timers.Add(new Timer { Due = Time.time + delay, Action = () => Destroy(obj, 0) });
-            else if (InFrame) PendingDestroy.Add(obj);
+            if (InFrame) PendingDestroy.Add(obj);
             else DestroyNow(obj);
         }
 
@@ -339,10 +335,9 @@ namespace UnityEngine
         private static void DestroyComponent(Component c)
         {
             Sleep(c);
-            if (c is MonoBehaviour b) StopCoroutine(b, null);
+            if (c is MonoBehaviour b) StopCoroutines(b);
             if (c.awoken) Send(c, "OnDestroy");
             c.destroyed = true;
-            Timers.RemoveAll(timer => timer.Owner == c);
         }
 
         // Instantiate: clones the hierarchy and its components; references inside it point at the clones.
@@ -466,7 +461,7 @@ namespace UnityEngine
             return copy;
         }
 
-        // Coroutines and timers.
+        // Coroutines.
 
         internal static Coroutine StartCoroutine(MonoBehaviour owner, IEnumerator routine)
         {
@@ -476,16 +471,16 @@ namespace UnityEngine
                 Debug.LogError("Coroutine couldn't be started because the game object '" + owner.name + "' is inactive!");
                 return null;
             }
-            var co = new Coroutine { Owner = owner, Routine = routine };
+            var co = new Coroutine { Owner = owner };
             co.Stack.Push(routine);
             Routines.Add(co);
             Step(co);
             return co;
         }
 
-        internal static void StopCoroutine(MonoBehaviour owner, object which)
+        internal static void StopCoroutines(MonoBehaviour owner)
         {
-            foreach (Coroutine co in Routines.Where(c => c.Owner == owner && (which == null || c == which || c.Routine == which)).ToList())
+            foreach (Coroutine co in Routines.Where(c => c.Owner == owner).ToList())
             {
                 co.Done = true;
                 Routines.Remove(co);
@@ -547,36 +542,10 @@ namespace UnityEngine
             }
         }
 
-        internal static void Invoke(MonoBehaviour owner, string method, float delay, float repeat)
-        {
-            Timers.Add(new Timer { Owner = owner, Name = method, Due = Time.time + delay, Repeat = repeat, Action = () => Send(owner, method) });
-        }
-
-        internal static void CancelInvoke(MonoBehaviour owner, string method) => Timers.RemoveAll(t => t.Owner == owner && (method == null || t.Name == method));
-        internal static bool IsInvoking(MonoBehaviour owner, string method) => Timers.Any(t => t.Owner == owner && t.Name == method);
-
-        private static void RunTimers()
-        {
-            foreach (Timer timer in Timers.Where(t => Time.time >= t.Due - 1e-4f).ToList())
-            {
-                if (timer.Repeat > 0) timer.Due += timer.Repeat;
-                else Timers.Remove(timer);
-                if (timer.Owner == null || timer.Owner.gameObject.activeInHierarchy || timer.Name == null) Guard(timer.Action);
-            }
-        }
-
         internal static void Defer(Action load)
         {
             if (InFrame) PendingLoads.Add(load);
             else load();
-        }
-
-        private class Timer
-        {
-            public MonoBehaviour Owner;
-            public string Name;
-            public float Due, Repeat;
-            public Action Action;
         }
     }
 }

@@ -12,7 +12,6 @@ namespace UnityEngine
 
         public static Vector3 mousePosition { get; private set; }
         public static int touchCount { get; private set; }
-        public static bool anyKey => Held.Count > 0 || Keys.Count > 0;
 
         public static void SetMouse(Vector3 position) => mousePosition = position;
         public static void SetButton(int button, bool held)
@@ -34,7 +33,6 @@ namespace UnityEngine
         public static bool GetMouseButtonUp(int button) => !Held.Contains(button) && WasHeld.Contains(button);
         public static bool GetKey(KeyCode key) => Keys.Contains(key);
         public static bool GetKeyDown(KeyCode key) => Keys.Contains(key) && !WasKeys.Contains(key);
-        public static bool GetKeyUp(KeyCode key) => !Keys.Contains(key) && WasKeys.Contains(key);
 
         internal static void BeginFrame()
         {

@@ -19,8 +19,6 @@ namespace UnityEngine.SceneManagement
         public string name => data?.name;
         public bool isLoaded => data != null && data.loaded;
         internal bool building => data != null && data.building;
-        public int buildIndex => data?.buildIndex ?? -1;
-        public bool IsValid() => data != null;
 
         public GameObject[] GetRootGameObjects()
         {
@@ -40,25 +38,18 @@ namespace UnityEngine.SceneManagement
         internal class Data
         {
             public string name;
-            public int handle, buildIndex;
+            public int handle;
             public bool loaded, building;
         }
 
         private static readonly Dictionary<string, Action> Builders = new Dictionary<string, Action>();
-        private static readonly List<string> Order = new List<string>();
         private static readonly List<Data> Loaded = new List<Data>();
-        private static Data _active, _building, _persistent;
+        private static Data _active, _building;
         private static int _nextHandle;
-
-        public static event Action<Scene, LoadSceneMode> sceneLoaded;
-        public static event Action<Scene> sceneUnloaded;
-
-        public static int sceneCount => Loaded.Count;
 
         /// <summary>Registers a scene that the host builds in code when the game loads it.</summary>
         public static void Register(string name, Action build)
         {
-            if (!Order.Contains(name)) Order.Add(name);
             Builders[name] = build;
         }
 
@@ -75,7 +66,7 @@ namespace UnityEngine.SceneManagement
 
         private static Data Create(string name)
         {
-            var data = new Data { name = name, handle = ++_nextHandle, loaded = true, buildIndex = Order.IndexOf(name) };
+            var data = new Data { name = name, handle = ++_nextHandle, loaded = true };
             Loaded.Add(data);
             return data;
         }
@@ -83,27 +74,16 @@ namespace UnityEngine.SceneManagement
         internal static void Clear()
         {
             Loaded.Clear();
-            _active = _building = _persistent = null;
+            _active = _building = null;
         }
 
         public static Scene GetActiveScene() => new Scene { handle = (_active ?? (_active = Create("Untitled"))).handle };
 
         public static Scene GetSceneByName(string name) => new Scene { handle = Loaded.FirstOrDefault(d => d.name == name)?.handle ?? 0 };
 
-        public static bool SetActiveScene(Scene scene)
-        {
-            if (!scene.isLoaded) return false;
-            _active = scene.data;
-            return true;
-        }
-
         public static void LoadScene(string name) => LoadScene(name, LoadSceneMode.Single);
 
         public static void LoadScene(string name, LoadSceneMode mode) => Host.Defer(() => Load(name, mode));
-
-        public static void LoadScene(int buildIndex) => LoadScene(Order[buildIndex]);
-
-        public static AsyncOperation LoadSceneAsync(string name) => LoadSceneAsync(name, LoadSceneMode.Single);
 
         public static AsyncOperation LoadSceneAsync(string name, LoadSceneMode mode)
         {
@@ -138,12 +118,7 @@ namespace UnityEngine.SceneManagement
             }
             if (mode == LoadSceneMode.Single)
             {
-                foreach (GameObject go in Host.LiveObjects().Where(g => g.transform.parent == null && g.keep))
-                {
-                    _persistent = _persistent ?? Create("DontDestroyOnLoad");
-                    foreach (Transform t in go.GetComponentsInChildren<Transform>(true)) t.gameObject.sceneRef = new Scene { handle = _persistent.handle };
-                }
-                foreach (Data data in Loaded.Where(d => d != _persistent).ToList()) Unload(data);
+                foreach (Data data in Loaded.ToList()) Unload(data);
             }
             Data scene = Create(name);
             if (mode == LoadSceneMode.Single || _active == null) _active = scene;
@@ -160,7 +135,6 @@ namespace UnityEngine.SceneManagement
             }
             var handle = new Scene { handle = scene.handle };
             Host.WakeScene(handle);
-            sceneLoaded?.Invoke(handle, mode);
         }
 
         private static void Unload(Data data)
@@ -170,8 +144,7 @@ namespace UnityEngine.SceneManagement
             foreach (GameObject root in scene.GetRootGameObjects()) Host.DestroyNow(root);
             Loaded.Remove(data);
             data.loaded = false;
-            if (_active == data) _active = Loaded.LastOrDefault(d => d != _persistent);
-            sceneUnloaded?.Invoke(scene);
+            if (_active == data) _active = Loaded.LastOrDefault();
         }
     }
 }

@@ -40,16 +40,12 @@ namespace UnityEngine.Networking
         /// </summary>
         public static void Redirect(string urlPrefix, string target) => Redirects[urlPrefix] = target;
 
-        /// <summary>Host setting: whether http(s) urls that no redirect catches may leave this machine (off: they fail as network errors).</summary>
-        public static bool AllowNetwork { get; set; }
-
         public static UnityWebRequest Get(string uri) => new UnityWebRequest { url = uri, downloadHandler = new DownloadHandlerBuffer() };
 
         public string url { get; set; }
         public DownloadHandler downloadHandler { get; set; }
         public bool isDone => _operation != null && _operation.isDone;
         public bool isNetworkError { get; private set; }
-        public bool isHttpError => responseCode >= 400;
         public string error { get; private set; }
         public long responseCode { get; private set; }
         public ulong downloadedBytes => (ulong)(downloadHandler?.data?.Length ?? 0);
@@ -85,7 +81,7 @@ namespace UnityEngine.Networking
                 string path = url.Substring(5).TrimStart('/');
                 return Task.FromResult(ReadFile(path.Length > 1 && path[1] == ':' ? path : "/" + path));
             }
-            else if (!AllowNetwork && !url.StartsWith("http://127.0.0.1") && !url.StartsWith("http://localhost"))
+            else if (!url.StartsWith("http://127.0.0.1") && !url.StartsWith("http://localhost"))
             {
                 return Task.FromResult<(byte[], long, string)>((new byte[0], 0, "Cannot resolve destination host"));
             }
@@ -135,7 +131,6 @@ namespace UnityEngine.Networking
             {
                 Pending.Clear();
                 Redirects.Clear();
-                AllowNetwork = false;
             });
         }
     }
