@@ -195,7 +195,11 @@ namespace Tests
             translation.Instant(scene.Rooms[0]);
 
             translation.To(studyLeft, null, TransitionType.Left);
-            translation.To(scene.Rooms[0].GetTransition(TransitionType.Right), null, TransitionType.Right);
+            Transition hallRight = scene.Rooms[0].GetTransition(TransitionType.Right);
+            translation.To(hallRight, null, TransitionType.None);
+            translation.To(hallRight, null, TransitionType.Left);
+            translation.To(hallRight, "Cellar", TransitionType.Teleportation);
+            translation.To(hallRight, null, TransitionType.Right);
             Host.Run(0.5f);
             Assert.Equal(new Vector3(16, 0, -5), CameraAt);
             Assert.False(scene.Rooms[0].gameObject.activeSelf);

@@ -65,7 +65,6 @@ namespace Abandoned
                 return;
             }
             
-            isTranslating = true;
             Location to = null;
             switch (transition)
             {
@@ -76,6 +75,7 @@ namespace Abandoned
                     to = Engine.Map.GetLocation(destination);
                     if (to != null)
                     {
+                        isTranslating = true;
                         // Простой способ показать позади камеры соседний объект
                         to.gameObject.SetActive(true);
                         next = to.GetComponent<Location>();
@@ -94,7 +94,7 @@ namespace Abandoned
             
             if (to != null)
             {
-                // Any None request returns with isTranslating still set, blocking later moves.
+                isTranslating = true;
                 next = to.GetComponent<Location>();
 
                 to.gameObject.SetActive(true);
