@@ -96,6 +96,8 @@ public class PuzzleLogicTests : RoomTest
     public void PerfocardPlaybackFailsGivingThePianoItemBackThenPlaysTheAnswerRowByRowAndSolves()
     {
         LoadHouse();
+        _house.PlayPerfocardMbox();
+        Host.Run(1.5f);
         _house.StartPlayPiano();
         Host.Run(1.5f);
         Assert.Equal((0, 1, 0, false), (_house.puzzleSolve.Value, _house.audioPianoFail.PlayCount, _house.piano.Count, BlockInputManager.Instance.IsBlocked));
@@ -172,6 +174,7 @@ public class PuzzleLogicTests : RoomTest
         Assert.Equal(0, _solved.Value);
         Press(_statues[1]);
         Host.Run(0.25f);
+        Press(_statues[0]);
 
         Assert.Equal(1, _solved.Value);
         Assert.Equal(new[] { ("solved", true), ("solving", true) }, _statues.Select(s => (Playing(s), Shows(s, "Exit"))));
@@ -352,6 +355,7 @@ public class PuzzleLogicTests : RoomTest
     {
         LoadWheel(1, 2, 2, 0);
 
+        _wheel.OpenDumper(0);
         _wheel.OpenDumper(2.5f);
         _wheel.OpenDumper(0.5f);
         _wheel.Rotate();

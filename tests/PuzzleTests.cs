@@ -180,8 +180,9 @@ public class PuzzleTests : RoomTest
         display.Set(12);
         Assert.Equal(1, Alpha(0.3f));
         Assert.Equal((settings.Numbers[2], Color.red), (image.sprite, image.color));
+        display.Set(4);
         display.Clear(true);
-        Assert.Equal(0, image.color.a);
+        Assert.Equal((0, 0), (image.color.a, Alpha(0.3f)));
         display.Set(3);
         Alpha(0.3f);
         display.Clear();

@@ -46,6 +46,8 @@ namespace Abandoned.Puzzles
 
             if (now)
             {
+                // Stops a running fade-in so it cannot bring the digit back.
+                _image.DOKill();
                 _image.color = color;
             }
             else

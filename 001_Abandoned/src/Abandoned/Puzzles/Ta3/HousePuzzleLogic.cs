@@ -159,8 +159,8 @@ namespace Abandoned.Puzzles.Ta3
 
         /// <summary>
         /// Plays one row per step: every punched cell in the row sounds together, then waits
-        /// rowPlaybackDelay. With 14 rows at 0.5 s that is about 7 s before CheckPuzzle runs,
-        /// whichever sound type was chosen.
+        /// rowPlaybackDelay. With 14 rows at 0.5 s that is about 7 s before CheckPuzzle runs; only
+        /// the piano playback is checked, the music-box one is a preview.
         /// </summary>
         private IEnumerator PlayRows(PerfocardSounds.SoundType soundType)
         {
@@ -177,7 +177,10 @@ namespace Abandoned.Puzzles.Ta3
                 yield return new WaitForSeconds(rowPlaybackDelay);
             }
             
-            CheckPuzzle();
+            if (soundType == PerfocardSounds.SoundType.PIANO)
+            {
+                CheckPuzzle();
+            }
         }
 
         /// <summary>

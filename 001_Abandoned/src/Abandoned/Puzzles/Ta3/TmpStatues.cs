@@ -114,7 +114,7 @@ namespace Abandoned.Puzzles.Ta3
                     coinPlaced.Value = 1;
                 }
             }
-            else
+            else if (!_solved)
             {
                 if (_plate.Value > 0.9)
                 {

@@ -133,15 +133,14 @@ namespace Abandoned.Ta3.Puzzles
                 return;
             }
 
-            // A whole number gives the same index twice, and then the pour moves from the bottom
-            // container into itself.
+            // A whole number gives the same index twice, and then there is nothing to pour between.
             int positionA = Mathf.FloorToInt(num) % containers.Length;
             int positionB = Mathf.CeilToInt(num) % containers.Length;
 
             int bottomContainerPosition = bottomContainer%containers.Length;
 
-            // Pours only when the bottom container is one of the two ends.
-            if (positionA != bottomContainerPosition && positionB != bottomContainerPosition)
+            // Pours only between two containers when the bottom container is one of the two ends.
+            if (positionA == positionB || positionA != bottomContainerPosition && positionB != bottomContainerPosition)
             {
                 return;
             }
