@@ -84,12 +84,12 @@ namespace Tests
         }
 
         [Fact]
-        public void ShowNotesWithoutNotesFailsAndLeavesTheViewHidden()
+        public void ShowNotesWithoutNotesOpensAnEmptyViewer()
         {
             LoadNotes();
             UiKit.Tap(NotesButton);
-            Assert.False(_notes.notesView.activeSelf);
-            Assert.IsType<System.IndexOutOfRangeException>(Assert.Single(Host.Exceptions));
+            Assert.Equal((true, "", false, false), (_notes.notesView.activeSelf, _notes.noteText.text, _notes.prevNoteButton.gameObject.activeSelf, _notes.nextNoteButton.gameObject.activeSelf));
+            Assert.Empty(Host.Exceptions);
         }
     }
 }

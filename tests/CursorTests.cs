@@ -20,7 +20,6 @@ namespace Tests
             _cursor = Named(image.gameObject.AddComponent<SpriteCursorUI>());
             image.sprite = _cursor.cursorArrow;
             new GameObject("Managers").AddComponent<BlockInputManager>();
-            Host.Frame();
         }
 
         private static T Named<T>(T target)
@@ -101,6 +100,10 @@ namespace Tests
             cursorLock.enabled = false;
             cursorLock.cursorTag = "cursorUp";
             cursorLock.enabled = true;
+            Host.Frame();
+            _cursor.SetPressed();
+            Assert.Equal("cursorUpPressed", Shown);
+            _cursor.SetUnpressed();
             _cursor.SetCursor(Source.UI, "cursorDoor");
             _cursor.UnsetCursor(Source.UI);
             Assert.Equal("cursorUp", Shown);

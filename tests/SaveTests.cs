@@ -165,7 +165,11 @@ namespace Tests
             Click(scene.Item.transform.position);
             Click(new Vector3(8.5f, 0));
             Write("ta1_3.variomators.txt", "{}");
-            Assert.True(File.Exists(SaveFile("ta1.inventory.txt")));
+            Write("ta2.inventory.txt", "{}");
+            Write("ta2.shared.savevalues.txt", "{}");
+            SavesManager.Instance.DeleteProgress(2);
+            Assert.False(File.Exists(SaveFile("ta2.inventory.txt")) || File.Exists(SaveFile("ta2.shared.savevalues.txt")));
+            Assert.True(File.Exists(SaveFile("ta1.inventory.txt")) && File.Exists(SaveFile("ta1.shared.savevalues.txt")));
             Assert.True(File.Exists(SaveFile("ta1.savevalues.txt")));
 
             SavesManager.Instance.DeleteProgress(1);

@@ -112,15 +112,16 @@ namespace Tests
         [Theory]
         [InlineData("", false)]
         [InlineData(Files + "missing.txt", true)]
-        public void AnEmptyUrlOrAFailedDownloadLeavesNoLocalCopy(string url, bool callsBack)
+        public void AnEmptyUrlOrAFailedDownloadKeepsTheLocalCopy(string url, bool callsBack)
         {
             var file = new StorageFileText("cache", "song.txt");
+            file.SetFromString("old");
             bool called = false;
 
             Await(file.GetContent(url, () => called = true));
 
-            Assert.Equal(callsBack, called);
-            Assert.False(file.is_local_file_exists);
+            Assert.Equal((callsBack, false), (called, file.is_content_ready));
+            Assert.Equal("old", File.ReadAllText(file.local_file_path));
         }
 
         [Fact]

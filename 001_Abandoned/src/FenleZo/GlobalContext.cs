@@ -22,7 +22,7 @@ namespace FenleZo {
         /// After each Escape press the next one is ignored for backDelay seconds, so one press
         /// cannot fire OnBack twice.
         /// </summary>
-        private void FixedUpdate() {
+        private void Update() {
             if (currentDelay > 0) {
                 currentDelay -= Time.deltaTime;
             } else if (Input.GetKeyDown(KeyCode.Escape)) {

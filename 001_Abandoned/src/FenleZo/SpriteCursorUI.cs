@@ -60,8 +60,11 @@ namespace FenleZo {
             localpoint = Vector2.zero;
             pos = Vector3.zero;
 
-            cursorUnpressed = cursorArrow;
-            cursorPressed = cursorArrowPressed;
+            // A cursor already set, as by a CursorLock enabled with the scene, is kept.
+            if (cursorUnpressed == null) {
+                cursorUnpressed = cursorArrow;
+                cursorPressed = cursorArrowPressed;
+            }
         }
 
         private void Init() {

@@ -56,6 +56,7 @@ namespace FenleZo {
             is_content_ready = false;
             // When there is no local copy it exits with is_content_ready still false.
             if (is_local_file_exists == false) { yield break; }
+            if (request != null) { request.Dispose(); }
             request = UnityWebRequest.Get(file_name_www);
             yield return request.SendWebRequest();
             if (request.isNetworkError) {
@@ -79,15 +80,18 @@ namespace FenleZo {
             }
 
             is_content_ready = false;
+            if (request != null) { request.Dispose(); }
             request = UnityWebRequest.Get(url);
             yield return request.SendWebRequest();
-            // The response body is written to disk without checking whether the request succeeded.
-            File.WriteAllBytes(file_name_path, request.downloadHandler.data);
-            AfterGetContent();
-            is_content_ready = true;
+            // A failed request keeps the local copy, and the content stays not ready.
+            if (!request.isNetworkError && !request.isHttpError) {
+                File.WriteAllBytes(file_name_path, request.downloadHandler.data);
+                AfterGetContent();
+                is_content_ready = true;
+            }
 
             if (callback != null) {
-                // Runs only after the content has been written and marked ready.
+                // Runs once the request has ended, after a good answer has been written.
                 callback();
             }
         }

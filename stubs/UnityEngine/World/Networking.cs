@@ -46,6 +46,7 @@ namespace UnityEngine.Networking
         public DownloadHandler downloadHandler { get; set; }
         public bool isDone => _operation != null && _operation.isDone;
         public bool isNetworkError { get; private set; }
+        public bool isHttpError => responseCode >= 400;
         public string error { get; private set; }
         public long responseCode { get; private set; }
         public ulong downloadedBytes => (ulong)(downloadHandler?.data?.Length ?? 0);

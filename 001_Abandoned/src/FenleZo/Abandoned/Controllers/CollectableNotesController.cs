@@ -72,6 +72,12 @@ namespace FenleZo.Abandoned.Controllers
         {
             audioSource.PlayOneShot(FenleZo.Abandoned.Model.Managers.SettingsManager.Instance.settings.InventorySettings.PickUp);
             
+            // A note still in flight is collected at once, so a second pickup does not drop it.
+            if (currentPickupDuration > 0)
+            {
+                PickUpNoteFinish();
+            }
+
             this.collectableNoteController = collectableNoteController;
 
             notePosition = collectableNoteController.gameObject.transform.position;
@@ -120,8 +126,7 @@ namespace FenleZo.Abandoned.Controllers
         }
 
         /// <summary>
-        /// Opens on the most recent note. With no notes the index is -1 and UpdateUI cannot index
-        /// the array.
+        /// Opens on the most recent note. With no notes the index is -1 and the viewer opens empty.
         /// </summary>
         public void ShowNotes()
         {
@@ -166,16 +171,17 @@ namespace FenleZo.Abandoned.Controllers
         }
 
         /// <summary>
-        /// Previous is hidden on the first note and next on the last; a single note hides both.
+        /// Previous is hidden on the first note and next on the last; a single note or none hides
+        /// both.
         /// </summary>
         private void UpdateUI()
         {
-            noteText.text = LanguageManager.Instance.GetTextValue(notes[currentNote]);
+            noteText.text = notes.Length > 0 ? LanguageManager.Instance.GetTextValue(notes[currentNote]) : string.Empty;
 
             prevNoteButton.gameObject.SetActive(true);
             nextNoteButton.gameObject.SetActive(true);
             
-            if (currentNote == 0)
+            if (currentNote <= 0)
             {
                 prevNoteButton.gameObject.SetActive(false);
             }

@@ -37,8 +37,8 @@ namespace FenleZo.Abandoned.Model
 
             string activeScene = SceneManager.GetActiveScene().name;
 
-            // The storages are created only here. SaveProgress and DeleteProgress therefore depend
-            // on LoadProgress having run first in the same scene.
+            // The storages are created only here. SaveProgress therefore depends on LoadProgress
+            // having run first in the same scene.
             sceneSaveValuesStorage = new StorageFileText("saves", activeScene + ".shared.savevalues.txt");
             sceneVariomatorsStorage = new StorageFileText("saves", activeScene + ".shared.variomators.txt");
             sceneMultivariantSpriteStorage = new StorageFileText("saves", activeScene + ".shared.multivariantSprites.txt");
@@ -247,26 +247,29 @@ namespace FenleZo.Abandoned.Model
         }
 
         /// <summary>
-        /// Does nothing unless LoadProgress created the storages, so it only clears the shared
-        /// progress of the chapter loaded most recently.
+        /// Clears the shared progress of the named chapter, whichever chapter is loaded.
         /// </summary>
-        public void DeleteProgress()
+        public void DeleteProgress(string scene)
         {
             Debug.Log("Delete shared progress");
 
-            if (sceneSaveValuesStorage != null)
+            var storageSaveValues = new StorageFileText("saves", scene + ".shared.savevalues.txt");
+            var storageVariomators = new StorageFileText("saves", scene + ".shared.variomators.txt");
+            var storageMultivariantSprites = new StorageFileText("saves", scene + ".shared.multivariantSprites.txt");
+
+            if (storageSaveValues != null)
             {
-                sceneSaveValuesStorage.RemoveContent();
+                storageSaveValues.RemoveContent();
             }
             
-            if (sceneVariomatorsStorage != null)
+            if (storageVariomators != null)
             {
-                sceneVariomatorsStorage.RemoveContent();
+                storageVariomators.RemoveContent();
             }
             
-            if (sceneMultivariantSpriteStorage != null)
+            if (storageMultivariantSprites != null)
             {
-                sceneMultivariantSpriteStorage.RemoveContent();
+                storageMultivariantSprites.RemoveContent();
             }
         }
     }

@@ -429,9 +429,8 @@ namespace FenleZo.Abandoned.Model.Managers
         }
 
         /// <summary>
-        /// Removes a chapter's files by id. The inventory is cleared through the storage of the
-        /// currently loaded chapter whatever id is given, as are the shared files, and only if
-        /// those storages were created.
+        /// Removes a chapter's files by id, its inventory and shared files included, whichever
+        /// chapter is loaded.
         /// </summary>
         public void DeleteProgress(int id)
         {
@@ -441,9 +440,10 @@ namespace FenleZo.Abandoned.Model.Managers
                 storageLocation.RemoveContent();
             }
             
-            if (sceneInventoryStorage != null)
+            var storageInventory = new StorageFileText("saves", scenePrefix + id.ToString() + ".inventory.txt");
+            if (storageInventory != null)
             {
-                sceneInventoryStorage.RemoveContent();
+                storageInventory.RemoveContent();
             }
 
             var storageNotes = new StorageFileText("saves", scenePrefix + id.ToString() + ".notes.txt");
@@ -486,7 +486,7 @@ namespace FenleZo.Abandoned.Model.Managers
 
             if (this.sharedSaves != null)
             {
-                this.sharedSaves.DeleteProgress();
+                this.sharedSaves.DeleteProgress(scenePrefix + id.ToString());
             }
         }
 
