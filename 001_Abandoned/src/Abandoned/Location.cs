@@ -168,7 +168,10 @@ namespace Abandoned
 
         public void Layer(int layer)
         {
-            Canvas.sortingLayerID = layer;
+            if (Canvas != null)
+            {
+                Canvas.sortingLayerID = layer;
+            }
         }
 
         /// <summary>
@@ -205,7 +208,7 @@ namespace Abandoned
             // the sprite must then be loaded again before reuse.
             if (!SettingsManager.Instance.settings.editorUseDlc)
             {
-                if (Canvas.sprite != null)
+                if (Canvas != null && Canvas.sprite != null)
                 {
                     Resources.UnloadAsset(Canvas.sprite.texture);
                 }

@@ -26,6 +26,7 @@ namespace FenleZo {
                 // Replaced only when bytes arrived, so a failed load keeps the previous clip.
                 _value = www_request.GetAudioClip();
             }
+            www_request.Dispose();
             yield return new WaitForEndOfFrame();
         }
 

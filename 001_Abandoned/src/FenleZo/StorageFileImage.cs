@@ -35,6 +35,7 @@ namespace FenleZo {
             if (www_request != null && www_request.bytesDownloaded > 0) {
                 www_request.LoadImageIntoTexture(_value);
             }
+            www_request.Dispose();
             yield return new WaitForEndOfFrame();
         }
 

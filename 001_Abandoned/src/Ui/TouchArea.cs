@@ -37,7 +37,11 @@ namespace Ui
 
         private void Start()
         {
-            region = GetComponent<Collider>();
+            // A region set in the Inspector or through SetCollider is kept.
+            if (region == null)
+            {
+                region = GetComponent<Collider>();
+            }
             rectTransform = GetComponent<RectTransform>();
             eventSystem = EventSystem.current;
         }

@@ -124,7 +124,7 @@ namespace Abandoned.Controllers
                 return false;
             }
             
-            Assert.That(transition != TransitionType.Teleportation || transition != TransitionType.None, $"Unsupported transition type \"{nameof(TransitionType)}.{transition}\"");
+            Assert.That(transition != TransitionType.Teleportation && transition != TransitionType.None, $"Unsupported transition type \"{nameof(TransitionType)}.{transition}\"");
             
             Location destination = Engine.Map.GetLocation(_current, transition);
             if (destination == null)
@@ -153,12 +153,12 @@ namespace Abandoned.Controllers
         /// </summary>
         public void Translate(Transition from, string destination, TransitionType transition)
         {
-            isTeleportation = false;
-            
             if (IsTranslating)
             {
                 return;
             }
+            
+            isTeleportation = false;
             
             // Send warning about missing transitionKind
             if (transition == TransitionType.None)

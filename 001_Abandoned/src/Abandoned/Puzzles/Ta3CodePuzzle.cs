@@ -280,8 +280,8 @@ namespace Abandoned.Puzzles
 
         private void Play(string animation)
         {
-            // Subscribes on every play and unsubscribes only in OnDisable, so repeated plays can
-            // add the handler more than once.
+            // Subscribes on every play, once: an earlier subscription is dropped first.
+            _animation.AnimationState.Complete -= OnComplete;
             _animation.AnimationState.Complete += OnComplete;
             _buttonsParent.gameObject.SetActive(false);
             _digitsParent.gameObject.SetActive(false);

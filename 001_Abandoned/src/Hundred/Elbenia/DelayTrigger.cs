@@ -30,8 +30,8 @@ namespace Hundred.Elbenia {
             } else if ( resetOnOut ) {
                 time = 0f;
             }
-            // A delay of 0 divides by zero here when time is still 0.
-            return time / delay ;
+            // No time inside reads 0, with a delay of 0 too.
+            return time > 0 ? time / delay : 0;
         }
 
         public override void SetValue(float value) {

@@ -15,8 +15,9 @@ namespace Hundred.Elbenia {
         /// Change since the previous call, so calling twice in one frame gives 0 the second time.
         /// </summary>
         public override float GetValue() {
-            float delta = input.Get() - previous;
-            previous = input.Get();
+            float current = input.Get();
+            float delta = current - previous;
+            previous = current;
             return delta;
         }
 

@@ -41,7 +41,7 @@ namespace Hundred.Elbenia {
         /// Cycle wraps values, so 1.25 becomes 0.25 and -0.25 becomes 0.75.
         /// </summary>
         public override void SetValue(float value) {
-            this.value = cycle ? ( value > 1 ? value % 1 : value ) : value;
+            this.value = cycle ? ( value > 1 || value < -1 ? value % 1 : value ) : value;
             if ( cycle && this.value < 0 ) {
                 this.value += 1;
             }

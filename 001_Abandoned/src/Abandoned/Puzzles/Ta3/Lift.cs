@@ -103,6 +103,7 @@ namespace Abandoned.Puzzles.Ta3
                         _solved = true;
                         DOVirtual.DelayedCall(_movingDuration, Close);
                         _soundMove.Play();
+                        break;
                     }
                 }
 

@@ -209,6 +209,8 @@ namespace Abandoned.Ta3.Puzzles
             if (flippingHeight >= segmentHeight*segments)
             {
                 isTop = !isTop;
+                // The last frame overshoots, so the sand is set whole on its new end.
+                UiUpdateSegments(segments);
                 isContainerFlipping = false;
             }
         }

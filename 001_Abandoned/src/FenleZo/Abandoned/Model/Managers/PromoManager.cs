@@ -96,6 +96,7 @@ namespace FenleZo.Abandoned.Model.Managers
             var request = UnityWebRequest.Get(PromoConfigUrl);
             yield return request.SendWebRequest();
             string configText = request.downloadHandler.text;
+            request.Dispose();
             // A failed request also lands here, because the downloaded text is then empty.
             if (configText == string.Empty)
             {
@@ -203,8 +204,9 @@ namespace FenleZo.Abandoned.Model.Managers
             if (IsLoaded && frontImageName != string.Empty && frontTexture != null && frontUrl != string.Empty)
             {
                 // The texture is wrapped in a new sprite that keeps the pivot of the sprite
-                // already assigned in the scene; each call creates another sprite.
-                frontImage.overrideSprite = Sprite.Create(frontTexture, new Rect(0, 0, frontTexture.width, frontTexture.height), frontImage.sprite.pivot);
+                // already assigned in the scene, taken relative to its rect; each call creates
+                // another sprite.
+                frontImage.overrideSprite = Sprite.Create(frontTexture, new Rect(0, 0, frontTexture.width, frontTexture.height), frontImage.sprite.pivot / frontImage.sprite.rect.size);
                 // The parent object is toggled, so the image must sit under a container that holds
                 // the whole banner.
                 frontImage.transform.parent.gameObject.SetActive(true);
@@ -249,7 +251,7 @@ namespace FenleZo.Abandoned.Model.Managers
             // the config makes it eligible again.
             if (IsLoaded && promoImageName != string.Empty && promoTexture != null && promoUrl != string.Empty && storagePromoClicked.value != promoImageName)
             {
-                promoImage.overrideSprite = Sprite.Create(promoTexture, new Rect(0, 0, promoTexture.width, promoTexture.height), promoImage.sprite.pivot);
+                promoImage.overrideSprite = Sprite.Create(promoTexture, new Rect(0, 0, promoTexture.width, promoTexture.height), promoImage.sprite.pivot / promoImage.sprite.rect.size);
                 promoImage.transform.parent.gameObject.SetActive(true);
             }
         }
@@ -272,7 +274,7 @@ namespace FenleZo.Abandoned.Model.Managers
         {
             if (IsLoaded && endImageName != string.Empty && endTexture != null && endUrl != string.Empty)
             {
-                endImage.overrideSprite = Sprite.Create(endTexture, new Rect(0, 0, endTexture.width, endTexture.height), endImage.sprite.pivot);
+                endImage.overrideSprite = Sprite.Create(endTexture, new Rect(0, 0, endTexture.width, endTexture.height), endImage.sprite.pivot / endImage.sprite.rect.size);
                 endImage.transform.parent.gameObject.SetActive(true);
             }
         }
