@@ -91,7 +91,7 @@ namespace FenleZo {
             }
 
             if (callback != null) {
-                // Runs once the request has ended, after a good answer has been written.
+                // Runs once the request has ended; is_content_ready tells whether it was stored.
                 callback();
             }
         }
