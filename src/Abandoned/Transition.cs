@@ -187,9 +187,9 @@ namespace Abandoned
             return this;
         }
 
-        public Transition SetAudio(TransitionAudio kind)
+        public Transition SetAudio(TransitionAudio audio)
         {
-            audio = kind;
+            this.audio = audio;
             return this;
         }
     }

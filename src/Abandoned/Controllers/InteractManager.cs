@@ -44,28 +44,28 @@ namespace Abandoned.Controllers
         {
             // Returns false when nothing overlaps, true when at least one object was interacted
             // with.
-            List<IInteractable> activeDrops = _interactables.Where(i => i.Overlap(position)).ToList();
+            List<IInteractable> overlapping = _interactables.Where(i => i.Overlap(position)).ToList();
             
-            if (activeDrops.Count == 0)
+            if (overlapping.Count == 0)
             {
                 return false;
             }
             
-            if (activeDrops.Count == 1)
+            if (overlapping.Count == 1)
             {
-                activeDrops[0].Interact();
+                overlapping[0].Interact();
                 return true;
             }
             
             // Highest Priority first; each object may let the click pass on to the next one,
             // stopping at the first that does not.
-            activeDrops.Sort((a, b) => b.Priority.CompareTo(a.Priority));
+            overlapping.Sort((a, b) => b.Priority.CompareTo(a.Priority));
 
-            foreach (IInteractable drop in activeDrops)
+            foreach (IInteractable interactable in overlapping)
             {
-                drop.Interact();
+                interactable.Interact();
                 
-                if (!drop.ClickCanFallTrough())
+                if (!interactable.ClickCanFallTrough())
                 {
                     break;
                 }
