@@ -180,9 +180,7 @@ namespace Abandoned
         /// </summary>
         private void OnEnable()
         {
-            var transitions = AllTransitions;
-
-            foreach (var transition in transitions)
+            foreach (var transition in AllTransitions)
             {
                 transition.Value = 0;
             }

@@ -170,9 +170,7 @@ namespace Abandoned
             // From (2,3) a Right move looks for the room at (3,3); null if no room sits there.
             Coordinate coordinate = location.coordinate + GetOffset(transition);
 
-            Location[] locations = Engine.Map.Locations;
-            
-            foreach (Location item in locations)
+            foreach (Location item in Engine.Map.Locations)
             {
                 if (item.coordinate == coordinate)
                 {

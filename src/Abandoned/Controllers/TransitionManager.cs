@@ -265,11 +265,9 @@ namespace Abandoned.Controllers
                 _previous.gameObject.SetActive(false);
             }
 	        
-            Transition[] transitions = _current.AllActiveTransitions;
-		        
             // A room with an active Instant transition is passed through at once; saving, music
             // and inventory updates are skipped for it.
-            foreach (Transition transition in transitions)
+            foreach (Transition transition in _current.AllActiveTransitions)
             {
                 if (transition.Kind != TransitionType.Instant)
                 {
