@@ -121,14 +121,14 @@ namespace Abandoned.Cola {
     public override bool Overlap(Vector2 position) {
       // This is true when any item is selected, so EmptyHands slots are hit only while holding an
       // item and WithItem slots only with nothing selected.
-      bool inventoryEmpty = !_inventory.Selected.Is(Item.None);
-      bool ovelap = base.Overlap(position);
+      bool holdingItem = !_inventory.Selected.Is(Item.None);
+      bool overlap = base.Overlap(position);
       if (_fallTroughWith == FallTrouhgKind.Always)
-        return ovelap;
-      if (inventoryEmpty && _fallTroughWith == FallTrouhgKind.EmptyHands)
-        return ovelap;
-      if (!inventoryEmpty && _fallTroughWith == FallTrouhgKind.WithItem)
-        return ovelap;
+        return overlap;
+      if (holdingItem && _fallTroughWith == FallTrouhgKind.EmptyHands)
+        return overlap;
+      if (!holdingItem && _fallTroughWith == FallTrouhgKind.WithItem)
+        return overlap;
       return false;
     }
 

@@ -35,12 +35,12 @@ namespace Abandoned.Items
 
         public Cell cell => _cell;
 
-        public void Initialize(InventoryController inventoryController, Transform transform, Cell cell)
+        public void Initialize(InventoryController inventoryController, Transform parent, Cell cell)
         {
             this.inventoryController = inventoryController;
             _cell = cell;
             
-            _itemAndCell.Initialize(transform, cell, new DragAndDropSignals(
+            _itemAndCell.Initialize(parent, cell, new DragAndDropSignals(
                 OnStartDrag, 
                 OnStopDrag, 
                 OnClick,
