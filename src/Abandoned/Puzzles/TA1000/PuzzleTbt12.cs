@@ -64,10 +64,10 @@ namespace Abandoned.Puzzles.TA1000
         [SerializeField]
         private Gear _gearHandleBottom;
 
-        private GearConnection _a;
-        private GearConnection _b;
+        private GearConnection _topTrain;
+        private GearConnection _bottomTrain;
 
-        private float _value;
+        private float _phase;
         
         /// <summary>
         /// Both trains share _gearMiddle and _gearLarge, so each frame the second Rotate call sets
@@ -75,27 +75,27 @@ namespace Abandoned.Puzzles.TA1000
         /// </summary>
         private void Start()
         {
-            _a = new GearConnection();
-            _a.Add(_gearHandleTop, 1f);
-            _a.Add(_gearLittleTop, 0.75f);
-            _a.Add(_gearMiddle, 0.40f);
-            _a.Add(_gearLarge, 0.075f);
+            _topTrain = new GearConnection();
+            _topTrain.Add(_gearHandleTop, 1f);
+            _topTrain.Add(_gearLittleTop, 0.75f);
+            _topTrain.Add(_gearMiddle, 0.40f);
+            _topTrain.Add(_gearLarge, 0.075f);
             
-            _b = new GearConnection();
-            _b.Add(_gearHandleBottom, 1f);
-            _b.Add(_gearLittleBottom, 0.75f);
-            _b.Add(_gearMiddle, 0.40f);
-            _b.Add(_gearLarge, 0.075f);
+            _bottomTrain = new GearConnection();
+            _bottomTrain.Add(_gearHandleBottom, 1f);
+            _bottomTrain.Add(_gearLittleBottom, 0.75f);
+            _bottomTrain.Add(_gearMiddle, 0.40f);
+            _bottomTrain.Add(_gearLarge, 0.075f);
         }
 
         private void Update()
         {
             // Phase advances 2.5 radians per second, so one full cycle takes about 2.5 seconds (2π
             // / 2.5).
-            _value += Time.deltaTime * 2.5f;
+            _phase += Time.deltaTime * 2.5f;
             
             // Maps the sine to 0..1, e.g. phase 0 gives 0.5, π/2 gives 1.
-            var value = (1 + Mathf.Sin(_value)) / 2;
+            var value = (1 + Mathf.Sin(_phase)) / 2;
             
             _gearLeft.Squize(value);
             // value stays in 0..1, so Sin(Sin(value)) stays in about 0..0.75 and the gear swings
@@ -120,8 +120,8 @@ namespace Abandoned.Puzzles.TA1000
             _stickTop.Set(value);
             _stickBottom.Set(1 - value);
 
-            _a.Rotate(value);
-            _b.Rotate(value);
+            _topTrain.Rotate(value);
+            _bottomTrain.Rotate(value);
         }
 
         /// <summary>

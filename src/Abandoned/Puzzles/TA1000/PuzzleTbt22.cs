@@ -45,8 +45,7 @@ namespace Abandoned.Puzzles.TA1000
             _butonsValue = new Cola.Button[_butons.Length];
             for (int i = 0; i < _butons.Length; i++)
             {
-                var skelet = _butons[i];
-                _butonsValue[i] = skelet.GetComponent<Cola.Button>();
+                _butonsValue[i] = _butons[i].GetComponent<Cola.Button>();
                 _butonsOrder[i] = -1;
                 _butonsPressed[i] = false;
             }
