@@ -60,8 +60,7 @@ namespace Abandoned.Puzzles.Ta3
             _buttonSprites = new SpriteRenderer[_buttons.Length];
             _buttonStates = new bool[_buttons.Length];
             for (var i = 0; i < _buttons.Length; ++i) {
-                var button = _buttons[i];
-                _buttonSprites[i] = button.GetComponent<SpriteRenderer>();
+                _buttonSprites[i] = _buttons[i].GetComponent<SpriteRenderer>();
             }
         }
 
@@ -118,9 +117,9 @@ namespace Abandoned.Puzzles.Ta3
         private void Close()
         {
             RedrawDisplay();
-            foreach (Transition tr in _transitions)
+            foreach (Transition transition in _transitions)
             {
-                tr.gameObject.SetActive(false);
+                transition.gameObject.SetActive(false);
             }
             // OnClose at 0.4 s comes before the doors open at 0.5 s.
             DOVirtual.DelayedCall(0.4f, OnClose);

@@ -77,9 +77,9 @@ namespace Abandoned.Puzzles.Ta3
         /// <summary>
         /// Restores the resting sorting order before handing the drop to the listener.
         /// </summary>
-        public void OnDrop(Vector2 vector) {
+        public void OnDrop(Vector2 position) {
             _sprite.sortingOrder = 100;
-            _onDrop(this, vector);
+            _onDrop(this, position);
         }
 
         public bool Overlap(Vector2 position) {

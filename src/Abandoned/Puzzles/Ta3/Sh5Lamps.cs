@@ -47,8 +47,7 @@ namespace Abandoned.Puzzles.Ta3 {
             _buttonsLeds = new SpriteRenderer[_buttons.Length];
             _buttonState = new bool[_buttons.Length];
             for (int i = 0; i < _buttons.Length; ++i) {
-                var button = _buttons[i];
-                _buttonsLeds[i] = button.GetComponent<SpriteRenderer>();
+                _buttonsLeds[i] = _buttons[i].GetComponent<SpriteRenderer>();
             }
         }
 
