@@ -56,7 +56,7 @@ namespace Abandoned.Puzzles.Ta3
 
         void Start()
         {
-            InitPerfocardSounds();
+            InitPerfocardRows();
             InitCellsMatrix();
         }
 
@@ -65,7 +65,7 @@ namespace Abandoned.Puzzles.Ta3
             TickUiControls();
         }
 
-        private void InitPerfocardSounds()
+        private void InitPerfocardRows()
         {
             // The element structs already exist once the array is allocated, so Init can be called
             // on each slot directly.
@@ -214,7 +214,7 @@ namespace Abandoned.Puzzles.Ta3
                 }
             }
             
-            // Needs perfocardRows to exist, which is why Start initialises the sounds before the
+            // Needs perfocardRows to exist, which is why Start initialises the rows before the
             // matrix.
             UpdateAllUi();
         }
@@ -442,9 +442,9 @@ namespace Abandoned.Puzzles.Ta3
         private void CheckPuzzle()
         {
             bool correct = true;
-            for (int i = 0; i < 14; i++)
+            for (int i = 0; i < ROWS_COUNT; i++)
             {
-                for (int j = 0; j < 14; j++)
+                for (int j = 0; j < CELLS_COUNT; j++)
                 {
                     if (perfocardRows[i].cells[j].value != answer[i, j])
                     {
