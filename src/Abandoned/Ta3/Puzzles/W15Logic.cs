@@ -25,7 +25,7 @@ namespace Abandoned.Ta3.Puzzles
 
         private int bottomContainer;
 
-        private float rotateAngle;
+        private float stepAngle;
 
         private bool isRotating;
         private float currentRotateDuration;
@@ -37,7 +37,7 @@ namespace Abandoned.Ta3.Puzzles
         {
             bottomContainer = startBottomContainer;
             // Each turn rotates by 360 / count, so 4 containers give 90° per step.
-            rotateAngle = 360f/containers.Length;
+            stepAngle = 360f/containers.Length;
 
             for (int i = 0; i < containers.Length; i++)
             {
@@ -100,8 +100,8 @@ namespace Abandoned.Ta3.Puzzles
 
                 // Turns from the previous step angle to the new one along rotateCurve; the angle
                 // keeps growing past 360°.
-                float rotateAngle = Mathf.Lerp(this.rotateAngle*(bottomContainer - 1),
-                    this.rotateAngle*bottomContainer,
+                float rotateAngle = Mathf.Lerp(stepAngle*(bottomContainer - 1),
+                    stepAngle*bottomContainer,
                     rotateCurve.Evaluate(currentRotateDuration/rotateDuration));
 
                 transform.rotation = Quaternion.Euler(0f, 0f, rotateAngle);
@@ -126,7 +126,7 @@ namespace Abandoned.Ta3.Puzzles
 
         #region Dumper Logic
 
-        public void OpenDumper(float num)
+        public void OpenDumper(float position)
         {
             if (IsBusy)
             {
@@ -134,8 +134,8 @@ namespace Abandoned.Ta3.Puzzles
             }
 
             // A whole number gives the same index twice, and then there is nothing to pour between.
-            int positionA = Mathf.FloorToInt(num) % containers.Length;
-            int positionB = Mathf.CeilToInt(num) % containers.Length;
+            int positionA = Mathf.FloorToInt(position) % containers.Length;
+            int positionB = Mathf.CeilToInt(position) % containers.Length;
 
             int bottomContainerPosition = bottomContainer%containers.Length;
 
