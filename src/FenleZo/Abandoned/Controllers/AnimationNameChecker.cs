@@ -43,16 +43,16 @@ namespace FenleZo.Abandoned.Controllers
         /// </summary>
         private void CheckAnimations()
         {
-            var check = true;
+            var allMatch = true;
             for (int i = 0; i < animations.Length; i++)
             {
                 if (animations[i].skeletonAnimation != null && animations[i].skeletonAnimation.AnimationName != animations[i].animationName)
                 {
-                    check = false;
+                    allMatch = false;
                 }
             }
 
-            value = check ? 1 : 0;
+            value = allMatch ? 1 : 0;
         }
     }
 }

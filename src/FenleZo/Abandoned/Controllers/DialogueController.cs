@@ -157,12 +157,12 @@ namespace FenleZo.Abandoned.Controllers
                 }
             }
 
-            var obj = Instantiate(ownerLilit ? phraseLilitPrefab : phrasePlayerPrefab, phrasesContainer.transform);
-            var textMeshProUGUI = obj.GetComponent<TextMeshProUGUI>();
-            textMeshProUGUI.text = LanguageManager.Instance.GetTextValue(text);
-            var obj1 = Instantiate(ownerLilit ? phraseLilitPrefab : phrasePlayerPrefab, phrasesContainer.transform);
-            var textMeshProUGUI1 = obj1.GetComponent<TextMeshProUGUI>();
-            textMeshProUGUI1.text = string.Empty;
+            var phrase = Instantiate(ownerLilit ? phraseLilitPrefab : phrasePlayerPrefab, phrasesContainer.transform);
+            var phraseText = phrase.GetComponent<TextMeshProUGUI>();
+            phraseText.text = LanguageManager.Instance.GetTextValue(text);
+            var spacer = Instantiate(ownerLilit ? phraseLilitPrefab : phrasePlayerPrefab, phrasesContainer.transform);
+            var spacerText = spacer.GetComponent<TextMeshProUGUI>();
+            spacerText.text = string.Empty;
         }
 
         /// <summary>

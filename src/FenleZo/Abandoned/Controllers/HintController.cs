@@ -13,7 +13,7 @@ namespace FenleZo.Abandoned.Controllers
         private SpriteRenderer spriteRenderer;
         private SkeletonAnimation skeletonAnimation;
 
-        private Color originalColor;
+        private Color noHighlightColor;
 
         private bool isHighlightActive;
 
@@ -29,8 +29,8 @@ namespace FenleZo.Abandoned.Controllers
 
             skeletonAnimation = GetComponent<SkeletonAnimation>();
 
-            originalColor = Color.black;
-            originalColor.a = 0;
+            noHighlightColor = Color.black;
+            noHighlightColor.a = 0;
 
             if (spriteRenderer)
             {
@@ -101,12 +101,12 @@ namespace FenleZo.Abandoned.Controllers
             isHighlightLastCycle = false;
             if (spriteRenderer != null)
             {
-                spriteRenderer.material.SetColor("_HighlightColor", originalColor);
+                spriteRenderer.material.SetColor("_HighlightColor", noHighlightColor);
             }
 
             if (skeletonAnimation != null)
             {
-                skeletonAnimation.skeletonDataAsset.atlasAssets[0].materials[0].SetColor("_HighlightColor", originalColor);
+                skeletonAnimation.skeletonDataAsset.atlasAssets[0].materials[0].SetColor("_HighlightColor", noHighlightColor);
             }
         }
 
