@@ -22,8 +22,7 @@ namespace FenleZo {
         public StorageFile (Type type, string directory, string file_name, string defaultUrl = null) {
             this.type = type;
             this.defaultUrl = defaultUrl;
-            string persistent_data_path = Application.persistentDataPath;
-            directory_path = string.Format("{0}/{1}", persistent_data_path, directory);
+            directory_path = string.Format("{0}/{1}", Application.persistentDataPath, directory);
             file_name_path = string.Format("{0}/{1}", directory_path, file_name);
             file_name_www = string.Format("file:///{0}", file_name_path);
             is_content_ready = false;

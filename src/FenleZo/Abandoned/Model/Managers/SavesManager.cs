@@ -462,11 +462,11 @@ namespace FenleZo.Abandoned.Model.Managers
             // 20 or more would keep its files.
             for (int i = 0; i < 20; i++)
             {
-                string sceneIndex = i == 0 ? string.Empty : "_" + i.ToString();
+                string sceneSuffix = i == 0 ? string.Empty : "_" + i.ToString();
 
-                var storageSaveValues = new StorageFileText("saves", scenePrefix + id.ToString() + sceneIndex + ".savevalues.txt");
-                var storageVariomators = new StorageFileText("saves", scenePrefix + id.ToString() + sceneIndex + ".variomators.txt");
-                var storageMultivariantSprites = new StorageFileText("saves", scenePrefix + id.ToString() + sceneIndex + ".multivariantSprites.txt");
+                var storageSaveValues = new StorageFileText("saves", scenePrefix + id.ToString() + sceneSuffix + ".savevalues.txt");
+                var storageVariomators = new StorageFileText("saves", scenePrefix + id.ToString() + sceneSuffix + ".variomators.txt");
+                var storageMultivariantSprites = new StorageFileText("saves", scenePrefix + id.ToString() + sceneSuffix + ".multivariantSprites.txt");
                 
                 if (storageSaveValues != null)
                     {
