@@ -140,20 +140,20 @@ public class D
             int count = 0;
             // A brace pair is counted only when '}' follows an opening '{'. An escaped "{{}}"
             // counts once, which can make the format call throw.
-            bool last = false;
+            bool opened = false;
             for (int i = 0, c = text.Length; i < c; i++)
             {
                 if (text[i] == '{')
                 {
-                    last = true;
+                    opened = true;
                     continue;
                 }
                 if (text[i] == '}')
                 {
-                    if (last)
+                    if (opened)
                     {
                         count++;
-                        last = false;
+                        opened = false;
                     }
                 }
             }

@@ -28,15 +28,15 @@ namespace Hundred.Elbenia {
         /// 10, a distance of 6 gives 0.5.
         /// </summary>
         public override float GetValue() {
-            float val = Vector2.Distance( target.position, cached.position );
-            val = ( val - minimum ) / ( maximum - minimum);
+            float result = Vector2.Distance( target.position, cached.position );
+            result = ( result - minimum ) / ( maximum - minimum);
             if ( inverted ) {
-                val = 1 - val;
+                result = 1 - result;
             }
             if ( clamped ) {
-                return Mathf.Clamp( val, 0f, 1f );
+                return Mathf.Clamp( result, 0f, 1f );
             } else {
-                return val;
+                return result;
             }
         }
 

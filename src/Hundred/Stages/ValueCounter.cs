@@ -13,7 +13,7 @@ namespace Hundred.Stages {
         [SerializeField]
         private int count;
 
-        private int current;
+        private int counted;
 
         private float previous;
 
@@ -21,7 +21,7 @@ namespace Hundred.Stages {
         /// Progress toward count, so 3 of 4 gives 0.75; a count of 0 divides by zero.
         /// </summary>
         public override float GetValue() {
-            return (float)this.current / (float)this.count;
+            return (float)this.counted / (float)this.count;
         }
 
         public override void SetValue(float value) {
@@ -32,14 +32,14 @@ namespace Hundred.Stages {
         /// Counts each entry into the threshold once and stops at count.
         /// </summary>
         private void Update() {
-            if ( this.current < this.count ) {
+            if ( this.counted < this.count ) {
                 float current = this.input.Get();
                 // The previous value is stored only when the state changes, so it marks the last
                 // crossing, not the last frame.
                 if ( this.threshold.In( current ) != this.threshold.In( this.previous ) ) {
                     this.previous = current;
                     if ( this.threshold.In( current ) ) {
-                        this.current++;
+                        this.counted++;
                     }
                 }
             }

@@ -15,13 +15,13 @@ namespace Hundred.Ui {
         /// turning the other way.
         /// </summary>
         private void Update() {
-            float val = value.GetValue();
-            if ( val < 0 ) {
+            float amount = value.GetValue();
+            if ( amount < 0 ) {
                 image.fillClockwise = false;
-                image.fillAmount = -val;
+                image.fillAmount = -amount;
             } else {
                 image.fillClockwise = true;
-                image.fillAmount = val;
+                image.fillAmount = amount;
             }
         }
     }
