@@ -8,10 +8,10 @@ public class RequestPermissions: MonoBehaviour
 
     private void Awake()
     {
-        StartCoroutine(Wait());
+        StartCoroutine(RequestReadAccess());
     }
 
-    private IEnumerator Wait()
+    private IEnumerator RequestReadAccess()
     {
 
         // Each attempt waits half a second first, so a refusal asks again every 0.5 s until access
@@ -34,7 +34,7 @@ public class RequestPermissions: MonoBehaviour
             else
             {
                 // Retries in a new coroutine, and the current one then ends.
-                StartCoroutine(Wait());
+                StartCoroutine(RequestReadAccess());
             }
         }
 
