@@ -92,7 +92,6 @@ namespace Tests
 
         private void ToStudy() => Click(_scene.Rooms[0].transform.position + new Vector3(7.5f, 0));
 
-        // Job 1
         [Fact]
         public void ClickingAWorldItemFliesItIntoTheFirstCell()
         {
@@ -146,7 +145,6 @@ namespace Tests
             Assert.DoesNotContain("pickup", Sounds.Skip(selected ? 1 : 0));
         }
 
-        // Job 2
         [Theory]
         [InlineData(false, 1, 0, 1.0)]
         [InlineData(true, 2, 1, 0.5)]  // an infinite item stays
@@ -209,13 +207,12 @@ namespace Tests
             Pointer(Away + Vector2.one);
 
             Assert.Equal(Item.None, Inventory.Selected);
-            Assert.Equal((Vector2)from, (Vector2)View(0).itemView.root.position);
+            Assert.Equal(from, (Vector2)View(0).itemView.root.position);
             Assert.Equal(onOther, Inventory.Contains(Lit));
             Assert.Equal(!onOther, Inventory.Contains(Lamp) && Inventory.Contains(Oil));
             Assert.Equal(onOther, Sounds.Contains("combine"));
         }
 
-        // Job 3
         [Theory]
         [InlineData(false)]
         [InlineData(true)]  // the pair listed the other way round
@@ -247,7 +244,6 @@ namespace Tests
             Assert.Equal(2, Db.Cells.Count(c => !c.IsEmpty()));
         }
 
-        // Job 4
         [Fact]
         public void TheButtonsOpenAndCloseThePanels()
         {
@@ -335,7 +331,6 @@ namespace Tests
             Assert.Equal(new Vector2(400 + 110 * index, 100), (Vector2)View(0).itemView.root.position);
         }
 
-        // Job 5
         [Fact]
         public void ThePickedUpItemIsSavedOnLeavingTheRoomAndBackOnTheNextStart()
         {
@@ -355,7 +350,6 @@ namespace Tests
             Assert.Equal(0, _scene.Item.Count);
         }
 
-        // Job 6
         [Fact]
         public void TheTutorialLetsOnlyItsItemBeSelected()
         {
@@ -376,7 +370,6 @@ namespace Tests
             Assert.False(GlobalContext.Instance.isTutorTa3Active);
         }
 
-        // Job 7
         [Fact]
         public void ANoteOpensWithItsHeadingAndMessageAndCloses()
         {
@@ -431,7 +424,7 @@ namespace Tests
         }
     }
 
-    /// <summary>Job 8: the two inventories' own rules, without the scene.</summary>
+    /// <summary>The two inventories' own rules, without the scene.</summary>
     public class InventoryRuleTests
     {
         private static readonly ItemType Lamp = new ItemType("lamp"), Oil = new ItemType("oil");
