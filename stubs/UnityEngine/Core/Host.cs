@@ -301,8 +301,7 @@ namespace UnityEngine
         /// <summary>Wakes the objects of a scene once it is built, lower DefaultExecutionOrder first.</summary>
         internal static void WakeScene(Scene scene)
         {
-            var order = Objects.Where(g => g.sceneRef == scene).SelectMany(g => g.components).OrderBy(Order).ToList();
-            foreach (Component c in order) Wake(c);
+            foreach (Component c in Objects.Where(g => g.sceneRef == scene).SelectMany(g => g.components).OrderBy(Order).ToList()) Wake(c);
         }
 
         internal static void Destroy(Object obj)
@@ -352,8 +351,7 @@ namespace UnityEngine
             }
             if (!(original is GameObject source))
             {
-                var map0 = new Dictionary<object, object>();
-                Object so = (Object)CopyObject(original, map0, true);
+                Object so = (Object)CopyObject(original, new Dictionary<object, object>(), true);
                 so.name = original.name + "(Clone)";
                 return so;
             }

@@ -133,8 +133,7 @@ namespace UnityEngine.SceneManagement
                 _building = null;
                 scene.building = false;
             }
-            var handle = new Scene { handle = scene.handle };
-            Host.WakeScene(handle);
+            Host.WakeScene(new Scene { handle = scene.handle });
         }
 
         private static void Unload(Data data)

@@ -17,8 +17,7 @@ namespace UnityEngine
         {
             get
             {
-                Vector2[] outline = WorldOutline();
-                return Physics2D.Enclose(outline, transform.position.z);
+                return Physics2D.Enclose(WorldOutline(), transform.position.z);
             }
         }
 
