@@ -71,7 +71,8 @@ namespace Zenject
             Container = new DiContainer();
             foreach (ScriptableObjectInstaller installer in ScriptableObjectInstallers.Where(i => i != null)) installer.Install(Container);
             foreach (MonoInstaller installer in Installers.Where(i => i != null)) installer.Install(Container);
-            foreach (MonoBehaviour mb in gameObject.scene.GetRootGameObjects().SelectMany(g => g.GetComponentsInChildren<MonoBehaviour>(true)).ToList()) Container.Inject(mb);
+            var behaviours = gameObject.scene.GetRootGameObjects().SelectMany(g => g.GetComponentsInChildren<MonoBehaviour>(true)).ToList();
+            foreach (MonoBehaviour mb in behaviours) Container.Inject(mb);
             Container.ResolveNonLazy();
             _tickables = All<ITickable>();
             _disposables = All<IDisposable>();

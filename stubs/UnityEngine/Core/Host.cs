@@ -301,7 +301,8 @@ namespace UnityEngine
         /// <summary>Wakes the objects of a scene once it is built, lower DefaultExecutionOrder first.</summary>
         internal static void WakeScene(Scene scene)
         {
-            foreach (Component c in Objects.Where(g => g.sceneRef == scene).SelectMany(g => g.components).OrderBy(Order).ToList()) Wake(c);
+            var components = Objects.Where(g => g.sceneRef == scene).SelectMany(g => g.components).OrderBy(Order).ToList();
+            foreach (Component c in components) Wake(c);
         }
 
         internal static void Destroy(Object obj)
