@@ -77,8 +77,8 @@ namespace Tests
             Click(new Vector3(0, 3));
 
             Assert.Equal(new[] { "Global" }, log);
-            Assert.Equal(SortingLayer.NameToID("Front"), scene.Rooms[0].Canvas.sortingLayerID);
-            Assert.Equal(SortingLayer.NameToID("Default"), scene.Rooms[1].Canvas.sortingLayerID);
+            Assert.Equal(SortingLayer.NameToID("Front"), scene.Rooms[0].Background.sortingLayerID);
+            Assert.Equal(SortingLayer.NameToID("Default"), scene.Rooms[1].Background.sortingLayerID);
             Click(HallRight);
             Assert.Equal("Study", scene.Map.LocationName);
         }

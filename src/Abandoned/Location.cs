@@ -39,7 +39,7 @@ namespace Abandoned
 
         public Transform transitions;
 
-        private SpriteRenderer _canvas;
+        private SpriteRenderer _background;
         private Transform _items;
         private Transform _inactive;
 
@@ -117,21 +117,21 @@ namespace Abandoned
             }
         }
 
-        public SpriteRenderer Canvas
+        public SpriteRenderer Background
         {
             get
             {
-                if (_canvas == null)
+                if (_background == null)
                 {
                     var background = transform.Find("Background");
 
                     if (background != null)
                     {
-                        _canvas = background.GetComponent<SpriteRenderer>();
+                        _background = background.GetComponent<SpriteRenderer>();
                     }
                 }
 
-                return _canvas;
+                return _background;
             }
         }
 
@@ -168,9 +168,9 @@ namespace Abandoned
 
         public void Layer(int layer)
         {
-            if (Canvas != null)
+            if (Background != null)
             {
-                Canvas.sortingLayerID = layer;
+                Background.sortingLayerID = layer;
             }
         }
 
@@ -206,9 +206,9 @@ namespace Abandoned
             // the sprite must then be loaded again before reuse.
             if (!SettingsManager.Instance.settings.editorUseDlc)
             {
-                if (Canvas != null && Canvas.sprite != null)
+                if (Background != null && Background.sprite != null)
                 {
-                    Resources.UnloadAsset(Canvas.sprite.texture);
+                    Resources.UnloadAsset(Background.sprite.texture);
                 }
 
                 Resources.UnloadUnusedAssets();
